@@ -34,6 +34,7 @@ public class MjHand : MBehaviour {
 	[System.NonSerialized]
 	public bool started;
 	private int handStart;
+	private int poolIdx;
 	private Vector3[] tilePos;
 	private Vector3 gfxPos;
 	private MjAI ai;
@@ -690,7 +691,7 @@ public class MjHand : MBehaviour {
         {
             MjGameControl.instance.nameTags[i].SetActive(false);
         }
-		if (MjGameControl.GameMode != MjGameMode.SinglePlayer) {
+		if (MjGameControl.GameMode != GameMode.SinglePlayer) {
 			if (MainHall.godMode == 3 && reached == 0) {
                 MjGameControl.instance.cheatButton.SetActive(true);
                 MjGameControl.instance.nameTags[0].SetActive(true);
@@ -1000,7 +1001,7 @@ public class MjHand : MBehaviour {
 	}
 
 	private void FillHand (int end = 17) {
-		if (MjGameControl.GameMode != MjGameMode.SinglePlayer) {
+		if (MjGameControl.GameMode != GameMode.SinglePlayer) {
 			for (int i = handStart; i < end; i++) {
 				if (tiles[i] == 0) {
 					tiles[i] = (MjTile)fetchTile ();
@@ -1086,7 +1087,7 @@ public class MjHand : MBehaviour {
 	}
 
     public void SwapTiles() {
-		if (MjGameControl.GameMode != MjGameMode.SinglePlayer) {
+		if (MjGameControl.GameMode != GameMode.SinglePlayer) {
 			string tilesStr = string.Empty;
 			for (int i = 0; i < 17; i++) {
 				if (tiles[i] != 0 && sprites[i].sprite[1].color != Color.white) {
@@ -1140,7 +1141,7 @@ public class MjHand : MBehaviour {
 			}
 		}
 		clicked = true;
-		if (MjGameControl.GameMode == MjGameMode.SinglePlayer) {
+		if (MjGameControl.GameMode == GameMode.SinglePlayer) {
 			playDiscardTile (idx);
 			StartCoroutine (discardSequence (idx));
 		} else {
@@ -1634,7 +1635,7 @@ public class MjHand : MBehaviour {
 	}
 	
 	public Coroutine Meld (MjTile tile, int meldType) {
-		if (MjGameControl.GameMode == MjGameMode.SinglePlayer) {
+		if (MjGameControl.GameMode == GameMode.SinglePlayer) {
 			return StartCoroutine (MeldSequence (tile, meldType));
 		} else {
 			return StartCoroutine (MeldSequenceMulti (tile, meldType));
@@ -2103,7 +2104,7 @@ public class MjHand : MBehaviour {
 			if (handStart == 0 && round == 1) { turnOneReach = true; }
 		}
 		if (seat == 0) {
-			if (MjGameControl.GameMode != MjGameMode.SinglePlayer) {
+			if (MjGameControl.GameMode != GameMode.SinglePlayer) {
 				ai = new MjAI (tiles, handStart, 1, 0);
 				ai.Analyze ();
 			}

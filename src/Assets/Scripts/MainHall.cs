@@ -59,7 +59,7 @@ public class MainHall : MBehaviour {
             }
             else
             {
-                string s_needCoin = GameSecurity.StringFunction.MjCoinString(taai * 50);
+                string s_needCoin = StringFunction.MjCoinString(taai * 50);
                 m_ItemList[i].Setup(taai, taai * 3, null, s_needCoin, currentX + i, null, false);
             }
 		}

@@ -125,7 +125,7 @@ public class CheatControl : SubPanelControl
 			}
 		}
 		else if (idx == 1) {
-			if (MjGameControl.GameMode == MjGameMode.single) {
+			if (MjGameControl.GameMode == GameMode.SinglePlayer) {
 				if (lastbutton.name == "DR001") {
 					cheatDraw = CheatDraw.character;
 					MjGameControl.ReserveTile(reservableTile[0]);

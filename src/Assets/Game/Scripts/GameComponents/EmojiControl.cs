@@ -111,7 +111,7 @@ public class EmojiControl : MBehaviour
 	}
 	public void SendMsg(string msg)
 	{
-		if (MjGameControl.instance.enabled && MjGameControl.GameMode != MjGameMode.offline)
+		if (MjGameControl.instance.enabled && MjGameControl.GameMode != GameMode.SinglePlayer)
 		{
 			TcpFormPlain req = new TcpFormPlain();
 			req.AddField("evnt", "chat");

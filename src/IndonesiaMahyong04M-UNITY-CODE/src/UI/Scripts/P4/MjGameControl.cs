@@ -971,13 +971,13 @@ public class MjGameControl : MBehaviour
 		{
 			players[pl(json["player"].AsInt)].DrawSilent(json["tile"]);
 
-			if (actionQueue[0]["mjPlus"].AsInt == 1)
+			if (json["mjPlus"].AsInt == 1)
 			{
 				if (!MainHall.MjPlus)
 				{
 					MainHall.MjPlus = true;
-					bountySprites[0].sprite2D = TileSprite.instance.sprites[actionQueue[0]["bounty"][0].AsInt];
-					bountySprites[1].sprite2D = TileSprite.instance.sprites[actionQueue[0]["bounty"][1].AsInt];
+					bountySprites[0].sprite2D = TileSprite.instance.sprites[json["bounty"][0].AsInt];
+					bountySprites[1].sprite2D = TileSprite.instance.sprites[json["bounty"][1].AsInt];
 					bountyTab.SetActive(true);
 				}
 			}
@@ -989,15 +989,15 @@ public class MjGameControl : MBehaviour
 				List<MjTile> _kong = new List<MjTile>();
 				List<bool> _kongShow = new List<bool>();
 				int _handStart = 0;
-				for (int j = 0; j < actionQueue[0]["hand"][i].Count; j++)
-					_tiles.Add((MjTile)actionQueue[0]["hand"][i][j].AsInt);
-				for (int j = 0; j < actionQueue[0]["flower"][i].Count; j++)
-					_flowers.Add((MjTile)actionQueue[0]["flower"][i][j].AsInt);
-				for (int j = 0; j < actionQueue[0]["kong"][i].Count; j++)
-					_kong.Add((MjTile)actionQueue[0]["kong"][i][j].AsInt);
-				for (int j = 0; j < actionQueue[0]["kongShow"][i].Count; j++)
-					_kongShow.Add((bool)actionQueue[0]["kongShow"][i][j].AsBool);
-				_handStart = actionQueue[0]["handStart"][i].AsInt;
+				for (int j = 0; j < json["hand"][i].Count; j++)
+					_tiles.Add((MjTile)json["hand"][i][j].AsInt);
+				for (int j = 0; j < json["flower"][i].Count; j++)
+					_flowers.Add((MjTile)json["flower"][i][j].AsInt);
+				for (int j = 0; j < json["kong"][i].Count; j++)
+					_kong.Add((MjTile)json["kong"][i][j].AsInt);
+				for (int j = 0; j < json["kongShow"][i].Count; j++)
+					_kongShow.Add((bool)json["kongShow"][i][j].AsBool);
+				_handStart = json["handStart"][i].AsInt;
 
 				players[pl(i)].SyncHand(_tiles, _flowers, _kong, _kongShow, _handStart);
 			}
@@ -1007,13 +1007,13 @@ public class MjGameControl : MBehaviour
 			LastTile = (MjTile)json["tile"].AsInt;
 			players[pl(json["player"].AsInt)].MeldSilent(LastTile, json["meld"].AsInt);
 			
-			if (actionQueue[0]["mjPlus"].AsInt == 1)
+			if (json["mjPlus"].AsInt == 1)
 			{
 				if (!MainHall.MjPlus)
 				{
 					MainHall.MjPlus = true;
-					bountySprites[0].sprite2D = TileSprite.instance.sprites[actionQueue[0]["bounty"][0].AsInt];
-					bountySprites[1].sprite2D = TileSprite.instance.sprites[actionQueue[0]["bounty"][1].AsInt];
+					bountySprites[0].sprite2D = TileSprite.instance.sprites[json["bounty"][0].AsInt];
+					bountySprites[1].sprite2D = TileSprite.instance.sprites[json["bounty"][1].AsInt];
 					bountyTab.SetActive(true);
 				}
 			}
@@ -1025,15 +1025,15 @@ public class MjGameControl : MBehaviour
 				List<MjTile> _kong = new List<MjTile>();
 				List<bool> _kongShow = new List<bool>();
 				int _handStart = 0;
-				for (int j = 0; j < actionQueue[0]["hand"][i].Count; j++)
-					_tiles.Add((MjTile)actionQueue[0]["hand"][i][j].AsInt);
-				for (int j = 0; j < actionQueue[0]["flower"][i].Count; j++)
-					_flowers.Add((MjTile)actionQueue[0]["flower"][i][j].AsInt);
-				for (int j = 0; j < actionQueue[0]["kong"][i].Count; j++)
-					_kong.Add((MjTile)actionQueue[0]["kong"][i][j].AsInt);
-				for (int j = 0; j < actionQueue[0]["kongShow"][i].Count; j++)
-					_kongShow.Add((bool)actionQueue[0]["kongShow"][i][j].AsBool);
-				_handStart = actionQueue[0]["handStart"][i].AsInt;
+				for (int j = 0; j < json["hand"][i].Count; j++)
+					_tiles.Add((MjTile)json["hand"][i][j].AsInt);
+				for (int j = 0; j < json["flower"][i].Count; j++)
+					_flowers.Add((MjTile)json["flower"][i][j].AsInt);
+				for (int j = 0; j < json["kong"][i].Count; j++)
+					_kong.Add((MjTile)json["kong"][i][j].AsInt);
+				for (int j = 0; j < json["kongShow"][i].Count; j++)
+					_kongShow.Add((bool)json["kongShow"][i][j].AsBool);
+				_handStart = json["handStart"][i].AsInt;
 
 				players[pl(i)].SyncHand(_tiles, _flowers, _kong, _kongShow, _handStart);
 			}

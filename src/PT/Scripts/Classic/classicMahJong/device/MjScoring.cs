@@ -380,7 +380,7 @@ public class MjScoring : MBehaviour
 			ConfirmationWindow.Create(TextLocalization.Language.text("reportFail"), OnConfirmResend);
 			return;
 		}
-		InGameCurrency currency = ((MainHall.godMode < 2) ? InGameCurrency.Coin : InGameCurrency.Diamond);
+		InGameCurrency currency = ((MainHall.godMode < 2) ? InGameCurrency.coin : InGameCurrency.credit);
 		if (coinChange > 0.0)
 		{
 			MjSave.earnCurrency(currency, coinChange);
@@ -617,11 +617,11 @@ public class MjScoring : MBehaviour
 				{
 					if (GoUtil.HasBit(win[0], 8))
 					{
-						GoUtil.DeleteBit(win[0], 8);
+						win[0] = GoUtil.DeleteBit(win[0], 8);
 					}
 					if (GoUtil.HasBit(win[0], 14))
 					{
-						GoUtil.DeleteBit(win[0], 14);
+						win[0] = GoUtil.DeleteBit(win[0], 14);
 					}
 				}
 				for (int bit = 1; bit <= 29; bit++)
