@@ -1,0 +1,3 @@
+public class MjInit {
+	public static bool FQ_MODE_Enable = false;
+}

@@ -1,0 +1,4 @@
+public enum RewardType {
+	currency = 0,
+	item = 1
+}

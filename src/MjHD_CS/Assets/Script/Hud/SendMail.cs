@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SendMail : MonoBehaviour
+{
+	public static int sendID;
+}

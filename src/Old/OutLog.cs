@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class OutLog
+{
+	public static void MyLog(string message)
+	{
+		Debug.Log(message);
+	}
+}

@@ -1,0 +1,84 @@
+using System;
+using UnityEngine;
+using ZallaDexLogin;
+using SimpleJSON;
+
+public static class MjStart
+{
+	public static string playerName = "Player";
+
+	public static void Load(string name)
+	{
+		playerName = string.IsNullOrEmpty(name) ? "Player" : name;
+		Engine.sceneBuilder = BuildScene;
+		Engine.LoadScene();
+		for (int i = 0; i < 300 && !MjLogin.loggedIn; i++)
+		{
+			Engine.Frame();
+		}
+	}
+
+	static void BuildScene()
+	{
+		LobbyScene.Build();
+		ShopScene.Build();
+		SocialScene.Build();
+		TableScene.Build();
+		RoomScene.Build();
+		LobbyScene.Link();
+	}
+}
+
+class Program
+{
+	static void Main(string[] args)
+	{
+		MjStart.Load(args.Length > 0 ? args[0] : "Player");
+		Player.Run(Console.In, Console.Out);
+	}
+}
+
+public class MjLogin : MonoBehaviour
+{
+	public static bool loggedIn;
+	public string playerName;
+
+	void Awake()
+	{
+		loggedIn = false;
+	}
+
+	void Start()
+	{
+		GameServer.login(playerName, OnLogin);
+	}
+
+	void OnLogin(string error, string message)
+	{
+		if (error != null)
+		{
+			Debug.Log("login: " + error);
+			return;
+		}
+		MjSave save = MjSave.instance;
+		JSONNode stats = GameServer.playerStats;
+		string nick = GameServer.playerInfo.nick;
+		save.playerName = string.IsNullOrEmpty(nick) ? playerName : nick.Split('|')[0];
+		save.level = (GameSecurity.safeInt)stats["playerLvl"].AsInt;
+		save.xp = (GameSecurity.safeInt)stats["xp"].AsInt;
+		save.win = (GameSecurity.safeInt)stats["win"].AsInt;
+		save.topPoint = (GameSecurity.safeInt)stats["topPoint"].AsInt;
+		save.credit = (GameSecurity.safeInt)stats["credit"].AsInt;
+		save.gem = (GameSecurity.safeInt)stats["gem"].AsInt;
+		save.coin = stats["coin"].AsDouble;
+		save.topCoin = stats["topCoin"].AsDouble;
+		save.checkVail = stats["checkVail"].AsInt;
+		foreach (ExchangeRate ex in GameServer.ExchangeRate)
+		{
+			if (!CheckinTab.itemSpriteInfo.ContainsKey(ex.to))
+				CheckinTab.itemSpriteInfo[ex.to] = new SpriteInfo(ex.to, 40, 40);
+		}
+		loggedIn = true;
+		MjHUD.instance.Init();
+	}
+}

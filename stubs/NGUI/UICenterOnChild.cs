@@ -1,0 +1,15 @@
+// Stands in for NGUI's UICenterOnChild: centres a child of a scroll view and reports it.
+using UnityEngine;
+
+public class UICenterOnChild : MonoBehaviour {
+	public delegate void OnCenterCallback(GameObject centeredObject);
+
+	public OnCenterCallback onCenter;
+	public GameObject centeredObject { get; private set; }
+
+	public void CenterOn(Transform target) {
+		if (target == null) return;
+		centeredObject = target.gameObject;
+		if (onCenter != null) onCenter(centeredObject);
+	}
+}

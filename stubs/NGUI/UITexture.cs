@@ -1,0 +1,6 @@
+// Stands in for NGUI's UITexture: holds the texture it would show.
+using UnityEngine;
+
+public class UITexture : UIWidget {
+	public Texture mainTexture { get; set; }
+}

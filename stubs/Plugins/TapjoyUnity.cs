@@ -1,0 +1,3 @@
+// Stands in for the Tapjoy SDK namespace: only named in usings, nothing used.
+namespace TapjoyUnity {
+}

@@ -1,0 +1,69 @@
+// Unity engine stand-in: Component, Behaviour, Collider, Renderer, SpriteRenderer.
+using System;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject go;
+
+		public GameObject gameObject { get { return go; } }
+		public Transform transform { get { return go.transform; } }
+		public override string name
+		{
+			get { return (object)go != null ? go.name : base.name; }
+			set { if ((object)go != null) go.name = value; else base.name = value; }
+		}
+		// Unity 4 shortcut: the object's Collider (one is added when it has none).
+		public Collider collider { get { return GetComponent<Collider>() ?? go.AddComponent<Collider>(); } }
+
+		public T GetComponent<T>() { return go.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return go.GetComponent(type); }
+		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
+		public void SendMessage(string methodName) { go.SendMessage(methodName); }
+		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
+		public void BroadcastMessage(string methodName) { go.BroadcastMessage(methodName); }
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool enabledFlag = true;
+
+		public bool enabled
+		{
+			get { return enabledFlag; }
+			set
+			{
+				if (enabledFlag == value) return;
+				enabledFlag = value;
+				if (this is MonoBehaviour b && !Engine.deferring) Engine.Refresh(b);
+			}
+		}
+		public bool isActiveAndEnabled { get { return enabledFlag && (object)go != null && go.activeInHierarchy; } }
+	}
+
+	public class Collider : Component
+	{
+		public bool enabled { get; set; } = true;
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center, size = Vector3.one;
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled { get; set; } = true;
+		public int sortingOrder { get; set; }
+	}
+
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite { get; set; }
+		public Color color { get; set; } = Color.white;
+	}
+}
