@@ -159,10 +159,20 @@ public static class LobbyScene
 		GameObject panel = Root("Invite", false);
 		P5UI_200 ui = panel.AddComponent<P5UI_200>();
 		ui.m_HeadTexture = Texture(panel, "Pic");
+		ui.m_TitleBack = Sprite(panel, "TitleBack", "TLE00000");
+		ui.m_TitleWord1 = Sprite(panel, "Title1", "");
+		ui.m_TitleWord2 = Sprite(panel, "Title2", "");
+		ui.m_TitleWord3 = Sprite(panel, "Title3", "");
 		ui.m_HighestGold = Label(panel, "TopCoin");
+		ui.m_FriendGold = Label(panel, "FriendCoin");
+		ui.m_GoldName = Label(panel, "CoinName");
 		ui.m_HighestTai = Label(panel, "TopPoint");
+		ui.m_FriendTai = Label(panel, "FriendPoint");
+		ui.m_TaiName = Label(panel, "PointName");
 		ui.m_InviteButton = Button(panel, "Invite");
 		ui.m_ShareButton = Button(panel, "Share");
+		ui.m_InviteIcon = Sprite(ui.m_InviteButton, "Icon", "inviteIcon");
+		ui.m_ShareIcon = Sprite(ui.m_ShareButton, "Icon", "shareIcon");
 		Close(panel);
 		return panel;
 	}

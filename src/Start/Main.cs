@@ -12,6 +12,7 @@ public static class MjStart
 		playerName = string.IsNullOrEmpty(name) ? "Player" : name;
 		Engine.sceneBuilder = BuildScene;
 		Engine.LoadScene();
+		ZDump.Run();
 		for (int i = 0; i < 300 && !MjLogin.loggedIn; i++)
 		{
 			Engine.Frame();

@@ -174,7 +174,7 @@ public static class SceneKit
 		CheckinButt cell = Add<CheckinButt>(parent, name);
 		cell.itemSprite = Sprite(cell.transform, "Item", "box1");
 		cell.qtyLabel = Label(cell.transform, "Qty");
-		cell.tick = Sprite(cell.transform, "Tick");
+		cell.tick = Sprite(cell.transform, "Tick", "tick");
 		cell.tick.enabled = false;
 		return cell;
 	}

@@ -1,4 +1,6 @@
+using System.Linq;
 using UnityEngine;
+using ZallaDexLogin;
 using static SceneKit;
 
 public static class SocialScene
@@ -20,7 +22,6 @@ public static class SocialScene
 
 		GameObject listPage = Node(panel, "List");
 		GameObject searchPage = Node(panel, "Search", false);
-		Label(searchPage, "Text", "searchFriend");
 
 		GameObject tabs = Node(panel, "Tabs");
 		ButtonRadioSwitchPanel toList = Button(tabs, "List").AddComponent<ButtonRadioSwitchPanel>();
@@ -38,26 +39,40 @@ public static class SocialScene
 		Button(listPage, "ToSearch", efp, "OnToSearchButtonClick");
 		for (int i = 0; i < efp.buttons.Length; i++)
 		{
-			FriendButt row = Add<FriendButt>(rows.transform, "row");
-			row.transform.localPosition = new Vector3(0, -90 * i, 0);
-			row.m_nickName = Label(row.transform, "Name");
-			row.m_level = Label(row.transform, "Level");
-			row.m_cooldown = Label(row.transform, "LastLogin");
-			row.m_playerPic = Texture(row.transform, "Pic");
-			row.m_petIcon = Add<UI2DSprite>(row.transform, "Pet");
-			row.titleBack = Sprite(row.transform, "TitleBack", "TLE00000");
-			row.titleSprite = Sprite(row.transform, "Title", "TLE00000");
-			row.m_deleteButton = Button(row.transform, "Delete", row, "OnDelButtonClick").gameObject;
-			row.m_inviteButton = Button(row.transform, "Invite", row, "OnInviteButtonClick").gameObject;
-			row.m_acceptButton = Button(row.transform, "Accept", row, "OnAcceptButtonClick").gameObject;
-			row.m_refuseButton = Button(row.transform, "Refuse", row, "OnRefuseButtonClick").gameObject;
-			row.m_cancelButton = Button(row.transform, "Cancel", row, "OnCancelButtonClick").gameObject;
-			row.mailButton = Button(row.transform, "Mail", row, "OnMailButtonClick").gameObject;
-			row.m_ManagerPanel = listPage;
-			efp.buttons[i] = row;
+			efp.buttons[i] = FriendRow(rows.transform, listPage, i);
+		}
+
+		FriendSearchPage search = searchPage.AddComponent<FriendSearchPage>();
+		UIPanel found = ScrollPanel(searchPage, "Rows");
+		for (int i = 0; i < search.buttons.Length; i++)
+		{
+			search.buttons[i] = FriendRow(found.transform, searchPage, i);
+			search.buttons[i].mailButton.SetActive(false);
 		}
 		Close(panel);
 		return panel;
+	}
+
+	static FriendButt FriendRow(Transform parent, GameObject manager, int i)
+	{
+		FriendButt row = Add<FriendButt>(parent, "row");
+		row.transform.localPosition = new Vector3(0, -90 * i, 0);
+		row.m_nickName = Label(row.transform, "Name");
+		row.m_level = Label(row.transform, "Level");
+		row.m_cooldown = Label(row.transform, "LastLogin");
+		row.m_playerPic = Texture(row.transform, "Pic");
+		row.m_petIcon = Add<UI2DSprite>(row.transform, "Pet");
+		row.titleBack = Sprite(row.transform, "TitleBack", "TLE00000");
+		row.titleSprite = Sprite(row.transform, "Title", "TLE00000");
+		row.m_deleteButton = Button(row.transform, "Delete", row, "OnDelButtonClick").gameObject;
+		row.m_inviteButton = Button(row.transform, "Invite", row, "OnInviteButtonClick").gameObject;
+		row.m_acceptButton = Button(row.transform, "Accept", row, "OnAcceptButtonClick").gameObject;
+		row.m_refuseButton = Button(row.transform, "Refuse", row, "OnRefuseButtonClick").gameObject;
+		row.m_cancelButton = Button(row.transform, "Cancel", row, "OnCancelButtonClick").gameObject;
+		row.mailButton = Button(row.transform, "Mail", row, "OnMailButtonClick").gameObject;
+		row.m_ManagerPanel = manager;
+		row.gameObject.SetActive(false);
+		return row;
 	}
 
 	static GameObject BuildGuild()
@@ -95,5 +110,27 @@ public static class SocialScene
 		Wire(item.gameObject, item, "ShowDetails");
 		Close(panel);
 		return panel;
+	}
+}
+
+public class FriendSearchPage : MonoBehaviour
+{
+	public FriendButt[] buttons = new FriendButt[8];
+
+	void OnEnable()
+	{
+		OnDataModify();
+	}
+
+	public void OnDataModify()
+	{
+		Friend[] found = GameServer.BotPlayers.Where(b => !GameServer.FriendList.Any(f => f.id == b.id)).ToArray();
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			if (i < found.Length)
+				buttons[i].Setup(found[i], FriendPanelType.Search);
+			else
+				buttons[i].disable();
+		}
 	}
 }

@@ -83,8 +83,8 @@ public static class TableScene
 	{
 		mainHall = Root("MainHall", false);
 		MainHall hall = mainHall.AddComponent<MainHall>();
-		hall.coinUp = Node(mainHall.transform, "CoinUp");
-		hall.xpUP = Node(mainHall.transform, "XpUp");
+		hall.coinUp = Sprite(mainHall.transform, "CoinUp").gameObject;
+		hall.xpUP = Sprite(mainHall.transform, "XpUp").gameObject;
 		hall.m_ItemList = new MainHallButton[3];
 		for (int i = 0; i < 3; i++)
 		{
@@ -151,6 +151,7 @@ public static class TableScene
 		gc.roundBanner = Add<UISprite>(t, "Banner");
 		gc.roundBanner.spriteName = "roundBanner";
 		gc.roundBanner.alpha = 0;
+		gc.roundBanner.gameObject.SetActive(false);
 		gc.roundSprite = new GameObject[4];
 		gc.gameSprite = new GameObject[4];
 		string[] dir = { "East", "South", "West", "North" };

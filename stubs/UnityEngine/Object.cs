@@ -130,7 +130,7 @@ namespace UnityEngine
 			if (type.IsClass && type.IsSerializable && !(v is string) && !(v is Delegate))
 			{
 				// serialised plain objects (e.g. EventDelegate) are copied, their references remapped, as Unity's clone does
-				object copy = Activator.CreateInstance(type, true);
+				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 					f.SetValue(copy, Remap(f.GetValue(v), map));
 				return copy;

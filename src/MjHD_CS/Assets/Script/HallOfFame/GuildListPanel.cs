@@ -51,16 +51,6 @@ public class GuildListPanel : MonoBehaviour
 		item.transform.parent = template.transform.parent;
 		item.transform.localScale = template.transform.localScale;
 		item.transform.localPosition = template.transform.localPosition - new Vector3(0, rowHeight * index, 0);
-		// button delegates aimed at the template now aim at this copy
-		foreach (UIButton button in item.GetComponentsInChildren<UIButton>(true))
-		{
-			for (int i = 0; i < button.onClick.Count; i++)
-			{
-				EventDelegate del = button.onClick[i];
-				if (del.target == template)
-					button.onClick[i] = new EventDelegate(item, del.methodName);
-			}
-		}
 		return item;
 	}
 

@@ -3,7 +3,7 @@ public enum GameMode {
 	SingleMatch = 1,
 	FourMatch = 2,
 	CustomMatch = 3,
-	Normal = 4,
+	Normal = SinglePlayer,
 	FourMatch_20_50 = 5,
 	FourMatch_50_150 = 6,
 	FourMatch_100_300 = 7,
