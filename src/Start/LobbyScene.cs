@@ -129,7 +129,7 @@ public static class LobbyScene
 		mp.faceObject = Node(panel, "Face", false);
 		mp.faceimageprofile = Sprite(mp.faceObject, "Image", "FaceImage01");
 		MjHUD.instance.fbpic = Texture(panel, "FbPic");
-		FaceButton fb = Button(panel, "FaceToggle").AddComponent<FaceButton>();
+		FaceButton fb = Button(panel, "FaceButton").AddComponent<FaceButton>();
 		FaceButton.instance = fb;
 		fb.facelabel = Label(fb.transform, "Label");
 		Close(panel);
@@ -179,16 +179,13 @@ public static class LobbyScene
 
 	public static void Link()
 	{
-		Opener(buttons, "Mall", ShopScene.mall);
-		Opener(buttons, "Friends", SocialScene.friends);
-		Opener(buttons, "Guild", SocialScene.guild);
+		ShopScene.mall.GetComponent<P5UI_210_Mall>().myButton = Opener(buttons, "Mall", ShopScene.mall).GetComponent<UISprite>();
+		SocialScene.friends.GetComponent<MjFriend>().myButton = Opener(buttons, "Friends", SocialScene.friends).GetComponent<UISprite>();
+		SocialScene.guild.GetComponent<GuildControl>().myButton = Opener(buttons, "Guild", SocialScene.guild).GetComponent<UISprite>();
 		Opener(buttons, "MainHall", TableScene.mainHall);
 		Opener(buttons, "Rooms", RoomScene.roomList);
 		Opener(buttons, "CheatRooms", RoomScene.cheatRoomList);
 		Opener(buttons, "CreateRoom", RoomScene.createRoom);
-		ShopScene.mall.GetComponent<P5UI_210_Mall>().myButton = Find("Lobby/Buttons/Mall").GetComponent<UISprite>();
-		SocialScene.friends.GetComponent<MjFriend>().myButton = Find("Lobby/Buttons/Friends").GetComponent<UISprite>();
-		SocialScene.guild.GetComponent<GuildControl>().myButton = Find("Lobby/Buttons/Guild").GetComponent<UISprite>();
 		SocialScene.friends.GetComponentInChildren<ExistFriendPanel>(true).sendMail = sendMail;
 		MjGameControl game = TableScene.table.GetComponent<MjGameControl>();
 		ShopScene.faces.GetComponent<P5UI_FaceImageItem>().myMjNameTag00 = game.nameTags[0];

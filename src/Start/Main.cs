@@ -12,8 +12,7 @@ public static class MjStart
 		playerName = string.IsNullOrEmpty(name) ? "Player" : name;
 		Engine.sceneBuilder = BuildScene;
 		Engine.LoadScene();
-		ZDump.Run();
-		for (int i = 0; i < 300 && !MjLogin.loggedIn; i++)
+		for (int i = 0; i < 300 && (!MjLogin.loggedIn || Loading.isShowing); i++)
 		{
 			Engine.Frame();
 		}
@@ -63,8 +62,9 @@ public class MjLogin : MonoBehaviour
 		}
 		MjSave save = MjSave.instance;
 		JSONNode stats = GameServer.playerStats;
-		string nick = GameServer.playerInfo.nick;
-		save.playerName = string.IsNullOrEmpty(nick) ? playerName : nick.Split('|')[0];
+		string[] nick = (GameServer.playerInfo.nick ?? playerName).Split('|');
+		save.playerName = nick[0];
+		save.playerTitle = nick.Length > 1 ? nick[1] : null;
 		save.level = (GameSecurity.safeInt)stats["playerLvl"].AsInt;
 		save.xp = (GameSecurity.safeInt)stats["xp"].AsInt;
 		save.win = (GameSecurity.safeInt)stats["win"].AsInt;

@@ -34,11 +34,6 @@ public static class SceneKit
 		return Add<T>(parent.transform, name);
 	}
 
-	public static T Add<T>(Component host) where T : Component
-	{
-		return host.gameObject.AddComponent<T>();
-	}
-
 	public static UILabel Label(Transform parent, string name, string text = "")
 	{
 		UILabel label = Add<UILabel>(parent, name);
@@ -160,13 +155,6 @@ public static class SceneKit
 	public static GameObject Find(string path)
 	{
 		return Engine.Find(path);
-	}
-
-	public static void Link(string buttonPath, GameObject panel)
-	{
-		GameObject button = Find(buttonPath);
-		if (button == null || panel == null) return;
-		button.GetComponent<OpenPanelButton>().panel = panel;
 	}
 
 	public static CheckinButt Cell(Transform parent, string name)

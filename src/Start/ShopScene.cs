@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using static SceneKit;
 
@@ -8,10 +9,10 @@ public static class ShopScene
 	public static void Build()
 	{
 		mall = BuildMall();
-		tables = BuildTables();
-		tileBacks = BuildTileBacks();
+		tables = new Look<DeskItem>("Tables", "PICITD01").Tab<P5UI_DeskTab>().gameObject;
+		tileBacks = new Look<FlowerItem>("TileBacks", "PICITP01").Tab<P5UI_FlowerTab>().gameObject;
 		faces = BuildFaces();
-		titles = BuildTitles();
+		titles = new Look<TitleItem>("Titles", "TLECMN00").Tab<P5UI_125_TitleTab>().gameObject;
 		GameObject tabs = Node(mall, "Tabs");
 		Opener(tabs, "Tables", tables);
 		Opener(tabs, "TileBacks", tileBacks);
@@ -49,90 +50,44 @@ public static class ShopScene
 		return panel;
 	}
 
-	static GameObject Carousel(string name, out UIScrollView view, out UICenterOnChild center)
+	// what the four look tabs share: a centring list holding the one cell the tab clones, the arrows, Apply and Close
+	class Look<T> where T : CarouselItem
 	{
-		GameObject panel = Root(name, false);
-		UIPanel list = ScrollPanel(panel, "List");
-		view = list.GetComponent<UIScrollView>();
-		center = list.gameObject.AddComponent<UICenterOnChild>();
-		return panel;
-	}
+		public GameObject panel;
+		Dictionary<string, object> parts = new Dictionary<string, object>();
 
-	static GameObject BuildTables()
-	{
-		UIScrollView view;
-		UICenterOnChild center;
-		GameObject panel = Carousel("Tables", out view, out center);
-		P5UI_DeskTab tab = panel.AddComponent<P5UI_DeskTab>();
-		tab.m_ScrollView = view;
-		tab.m_ScrollCenter = center;
-		DeskItem item = Add<DeskItem>(view.transform, "Item");
-		item.icon = Sprite(item.transform, "Icon", "PICITD01");
-		item.selectMark = Sprite(item.transform, "Selected", "selected");
-		tab.m_ItemList = new DeskItem[] { item };
-		tab.m_LeftButton = Button(panel, "Left");
-		tab.m_RightButton = Button(panel, "Right");
-		tab.m_ApplyButton = Button(panel, "Apply");
-		Close(panel);
-		return panel;
-	}
+		public Look(string name, string iconKey)
+		{
+			panel = Root(name, false);
+			UIPanel list = ScrollPanel(panel, "List");
+			T item = Add<T>(list.transform, "Item");
+			item.icon = Sprite(item.transform, "Icon", iconKey);
+			item.selectMark = Sprite(item.transform, "Selected", "selected");
+			parts["m_ScrollView"] = list.GetComponent<UIScrollView>();
+			parts["m_ScrollCenter"] = list.gameObject.AddComponent<UICenterOnChild>();
+			parts["m_ItemList"] = new T[] { item };
+			parts["m_LeftButton"] = Button(panel, "Left");
+			parts["m_RightButton"] = Button(panel, "Right");
+			parts["m_ApplyButton"] = Button(panel, "Apply");
+			Close(panel);
+		}
 
-	static GameObject BuildTileBacks()
-	{
-		UIScrollView view;
-		UICenterOnChild center;
-		GameObject panel = Carousel("TileBacks", out view, out center);
-		P5UI_FlowerTab tab = panel.AddComponent<P5UI_FlowerTab>();
-		tab.m_ScrollView = view;
-		tab.m_ScrollCenter = center;
-		FlowerItem item = Add<FlowerItem>(view.transform, "Item");
-		item.icon = Sprite(item.transform, "Icon", "PICITP01");
-		item.selectMark = Sprite(item.transform, "Selected", "selected");
-		tab.m_ItemList = new FlowerItem[] { item };
-		tab.m_LeftButton = Button(panel, "Left");
-		tab.m_RightButton = Button(panel, "Right");
-		tab.m_ApplyButton = Button(panel, "Apply");
-		Close(panel);
-		return panel;
+		// the four tab classes name these fields alike but share no base class: set them by name, as a scene file does
+		public TTab Tab<TTab>() where TTab : MonoBehaviour
+		{
+			TTab tab = panel.AddComponent<TTab>();
+			foreach (KeyValuePair<string, object> part in parts)
+				typeof(TTab).GetField(part.Key).SetValue(tab, part.Value);
+			return tab;
+		}
 	}
 
 	static GameObject BuildFaces()
 	{
-		UIScrollView view;
-		UICenterOnChild center;
-		GameObject panel = Carousel("Faces", out view, out center);
-		P5UI_FaceImageItem tab = panel.AddComponent<P5UI_FaceImageItem>();
+		Look<FaceImageItem> look = new Look<FaceImageItem>("Faces", "FaceImage01");
+		P5UI_FaceImageItem tab = look.Tab<P5UI_FaceImageItem>();
 		P5UI_FaceImageItem.instance = tab;
-		tab.m_ScrollView = view;
-		tab.m_ScrollCenter = center;
-		FaceImageItem item = Add<FaceImageItem>(view.transform, "Item");
-		item.m_FaceImageItemIcon = Sprite(item.transform, "Icon", "FaceImage01");
-		item.selectMark = Sprite(item.transform, "Selected", "selected");
-		tab.m_ItemList = new FaceImageItem[] { item };
-		tab.m_LeftButton = Button(panel, "Left");
-		tab.m_RightButton = Button(panel, "Right");
-		tab.m_ApplyButton = Button(panel, "Apply");
-		tab.facepanel = panel;
-		Close(panel);
-		return panel;
-	}
-
-	static GameObject BuildTitles()
-	{
-		UIScrollView view;
-		UICenterOnChild center;
-		GameObject panel = Carousel("Titles", out view, out center);
-		P5UI_125_TitleTab tab = panel.AddComponent<P5UI_125_TitleTab>();
-		tab.m_ScrollView = view;
-		tab.m_ScrollCenter = center;
-		TitleItem item = Add<TitleItem>(view.transform, "Item");
-		item.icon = Sprite(item.transform, "Icon", "TLECMN00");
-		item.selectMark = Sprite(item.transform, "Selected", "selected");
-		tab.m_ItemList = new TitleItem[] { item };
-		tab.m_LeftButton = Button(panel, "Left");
-		tab.m_RightButton = Button(panel, "Right");
-		tab.m_ApplyButton = Button(panel, "Apply");
-		Close(panel);
-		return panel;
+		tab.facepanel = look.panel;
+		return look.panel;
 	}
 }

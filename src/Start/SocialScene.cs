@@ -30,27 +30,28 @@ public static class SocialScene
 		toSearch.targetPanel = searchPage;
 
 		ExistFriendPanel efp = listPage.AddComponent<ExistFriendPanel>();
-		UIPanel rows = ScrollPanel(listPage, "Rows");
+		UIPanel rows = FriendRows(listPage, efp.buttons);
 		efp.myPanel = rows;
 		efp.panelTrans = rows.transform;
 		efp.m_DataScrollView = rows.gameObject;
 		efp.m_emptyDataMessage = Label(listPage, "Empty", "noFriend").gameObject;
 		efp.m_CahngePageButton = toSearch;
 		Button(listPage, "ToSearch", efp, "OnToSearchButtonClick");
-		for (int i = 0; i < efp.buttons.Length; i++)
-		{
-			efp.buttons[i] = FriendRow(rows.transform, listPage, i);
-		}
 
 		FriendSearchPage search = searchPage.AddComponent<FriendSearchPage>();
-		UIPanel found = ScrollPanel(searchPage, "Rows");
-		for (int i = 0; i < search.buttons.Length; i++)
-		{
-			search.buttons[i] = FriendRow(found.transform, searchPage, i);
-			search.buttons[i].mailButton.SetActive(false);
-		}
+		FriendRows(searchPage, search.buttons);
+		foreach (FriendButt row in search.buttons)
+			row.mailButton.SetActive(false);
 		Close(panel);
 		return panel;
+	}
+
+	static UIPanel FriendRows(GameObject page, FriendButt[] buttons)
+	{
+		UIPanel rows = ScrollPanel(page, "Rows");
+		for (int i = 0; i < buttons.Length; i++)
+			buttons[i] = FriendRow(rows.transform, page, i);
+		return rows;
 	}
 
 	static FriendButt FriendRow(Transform parent, GameObject manager, int i)

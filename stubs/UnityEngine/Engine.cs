@@ -11,6 +11,7 @@ namespace UnityEngine
 		public const float frameTime = 1f / 30f;
 		public static Action sceneBuilder;
 		public static readonly List<string> errors = new List<string>();	// exceptions caught in messages, coroutines and scheduled actions
+		public static bool focused = true;	// false while the app is in the background (`focus off`): frames run only the Schedule'd actions of the outside world
 		public static float time { get { return (float)unscaledTime; } }
 
 		internal class Timed { public double due; public int frame, seq; public bool scaled; public Action action; public MonoBehaviour owner; public string method; public float repeat; }
@@ -38,18 +39,21 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledTime = frameCount / 30.0;
-			scaledTime += frameTime * (double)Time.timeScale;
+			if (focused) scaledTime += frameTime * (double)Time.timeScale;
 			RunDue(schedules);
-			foreach (MonoBehaviour b in behaviours.ToArray())
-				if (b.isOn && !b.started) { b.started = true; Message(b, "Start", null); }
-			foreach (MonoBehaviour b in behaviours.ToArray())
-				if (b.isOn && b.started) Message(b, "Update", null);
-			RunDue(invokes);
-			foreach (Coroutine c in coroutines.ToArray())
-				if (!c.done && c.waitingOn == null && Ready(c)) Step(c);
-			coroutines.RemoveAll(c => c.done);
-			foreach (MonoBehaviour b in behaviours.ToArray())
-				if (b.isOn && b.started) Message(b, "LateUpdate", null);
+			if (focused)
+			{
+				foreach (MonoBehaviour b in behaviours.ToArray())
+					if (b.isOn && !b.started) { b.started = true; Message(b, "Start", null); }
+				foreach (MonoBehaviour b in behaviours.ToArray())
+					if (b.isOn && b.started) Message(b, "Update", null);
+				RunDue(invokes);
+				foreach (Coroutine c in coroutines.ToArray())
+					if (!c.done && c.waitingOn == null && Ready(c)) Step(c);
+				coroutines.RemoveAll(c => c.done);
+				foreach (MonoBehaviour b in behaviours.ToArray())
+					if (b.isOn && b.started) Message(b, "LateUpdate", null);
+			}
 			while (doomed.Count > 0)
 			{
 				Object o = doomed[0];

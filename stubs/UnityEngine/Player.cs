@@ -56,8 +56,10 @@ namespace UnityEngine
 				case "show": Show(rest, output); break;
 				case "focus":
 					if (rest != "on" && rest != "off") { output.WriteLine("focus on|off"); return true; }
+					if (rest == "on") Engine.focused = true;
 					foreach (MonoBehaviour b in Engine.behaviours.ToArray())
 						if (b.isOn) Engine.Message(b, "OnApplicationFocus", new object[] { rest == "on" });
+					Engine.focused = rest == "on";
 					break;
 				case "tap": Tap(rest, output); break;
 				case "type": TypeText(rest, output); break;
@@ -100,6 +102,9 @@ namespace UnityEngine
 		{
 			GameObject g = Target(path, output, true);
 			if ((object)g == null) return;
+			// as in Unity, a touch arrives in an Update: after the Start of what was switched on in the frame before
+			foreach (MonoBehaviour b in Engine.behaviours.ToArray())
+				if (b.isOn && !b.started) { b.started = true; Engine.Message(b, "Start", null); }
 			g.SendMessage("OnPress", true);
 			g.SendMessage("OnPress", false);
 			g.SendMessage("OnClick");

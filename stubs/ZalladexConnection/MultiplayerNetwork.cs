@@ -21,11 +21,20 @@ namespace ZalladexConnection
 		public static void RegisterEventReceiver(NetworkJsonCallback cb) { receiver = cb; }
 		public static void RegisterDisconnectCB(NetworkDisconnectCallback cb) { disconnectCB = cb; }
 
-		internal static readonly System.Random rng = new System.Random();
+		internal static System.Random rng = new System.Random(1);
 		public List<GameRoom> rooms = new List<GameRoom>();
 		public GameRoom current;     // the room the client sits in
 		public GameRoom unfinished;  // a hand left by Disconnect, offered back
 		int nextRoomID = 101;
+
+		// the connection: events wait in the inbox while the app is in the background; its heartbeat stops then,
+		// and after `timeout` seconds the server drops the client (the disconnect callback runs when the app is back)
+		public const float timeout = 30f;
+		readonly List<string> inbox = new List<string>();
+		bool dropped, beating;
+		int clientPid;
+		float lastBeat, awaySince = -1;
+		int beatGen;
 
 		MultiplayerNetwork()
 		{
@@ -42,6 +51,14 @@ namespace ZalladexConnection
 		}
 
 		internal static int ClientPid { get { return Int32.Parse(GameServer.playerInfo.pid.Replace(".", "")); } }
+
+		// the connection belongs to the logged-in account: another account's room and unfinished hand are closed
+		void Session()
+		{
+			if (clientPid == ClientPid) return;
+			LeaveAll();
+			clientPid = ClientPid;
+		}
 
 		void Seed(int type, int limit, int mode, int hostBot, params int[] bots)
 		{
@@ -63,6 +80,7 @@ namespace ZalladexConnection
 
 		public void ListRoom(string roomTypes, string timeLimits, string modes, NetworkJsonCallback cb)
 		{
+			Session();
 			Func<string, List<int>> ints = s => (s ?? "").Split(',').Select(x => { int n; return int.TryParse(x.Trim(), out n) ? n : -1; }).ToList();
 			List<int> types = ints(roomTypes), limits = ints(timeLimits), ms = ints(modes);
 			IEnumerable<string> list = rooms.Where(r => !r.started && types.Contains(r.roomType) && limits.Contains(r.timeLimit) && ms.Contains(r.mode)).Select(r => r.ListJson());
@@ -71,6 +89,7 @@ namespace ZalladexConnection
 
 		public void CheckForUnfinishedRoom(NetworkJsonCallback cb)
 		{
+			Session();
 			if (current != null && current.playing)
 				Disconnect();   // asked from the lobby: the table is gone
 			Reply(cb, RoomJson.Obj("action", unfinished != null ? 1 : 0));
@@ -78,6 +97,7 @@ namespace ZalladexConnection
 
 		public void CreateRoom(NetworkJsonCallback cb, int roomType, int timeLimit, int mode, bool isPrivate)
 		{
+			Session();
 			LeaveAll();
 			bool ok = (roomType >= 11 && roomType <= 13 || roomType >= 21 && roomType <= 23) && (timeLimit == 3 || timeLimit == 5 || timeLimit == 8);
 			if (!ok) { Reply(cb, RoomJson.Obj("room", 0)); return; }
@@ -88,6 +108,7 @@ namespace ZalladexConnection
 
 		public void JoinCustomRoom(NetworkJsonCallback cb, int roomID, int port)
 		{
+			Session();
 			LeaveAll();
 			GameRoom r = rooms.FirstOrDefault(x => x.id == roomID && x.port == port && !x.started && x.seats.Count < 4);
 			if (r == null) { Reply(cb, RoomJson.Obj("room", 0)); return; }
@@ -96,25 +117,26 @@ namespace ZalladexConnection
 
 		void Enter(GameRoom r, NetworkJsonCallback cb)
 		{
-			current = r;
+			Connect(r);
 			r.AddClient();
 			Reply(cb, RoomJson.Obj("room", 1 | (r.mode & 2), "roomID", r.id, "port", r.port));
 		}
 
 		public void JoinCreateRoom(NetworkJsonCallback cb, int roomType)
 		{
+			Session();
 			if (unfinished != null)
 			{
 				GameRoom u = unfinished;
 				unfinished = null;
-				current = u;
+				Connect(u);
 				Reply(cb, RoomJson.Obj("resume", 1, "roomType", u.roomType, "mode", u.mode, "roomID", u.id));
 				Engine.Schedule(() => { if (current == u) u.Resume(); }, 0.4f);
 				return;
 			}
 			LeaveAll();
 			int mode = 2 | (roomType == 5 || roomType == 7 || roomType == 9 ? 1 : 0);
-			current = new GameRoom(this, nextRoomID++, roomType, 8, mode, 1);
+			Connect(new GameRoom(this, nextRoomID++, roomType, 8, mode, 1));
 			current.AddClient();
 			Reply(cb, RoomJson.Obj("roomType", roomType, "mode", mode, "roomID", current.id));
 		}
@@ -126,9 +148,21 @@ namespace ZalladexConnection
 				Engine.Schedule(() => { if (current == r) r.Form(form); }, 0.05f);
 		}
 
+		// a new connection: the room's dice come from the game's seeded Random, so a run can be repeated
+		void Connect(GameRoom r)
+		{
+			rng = new System.Random(UnityEngine.Random.Range(0, int.MaxValue));
+			current = r;
+			dropped = false;
+			awaySince = -1;
+			inbox.Clear();
+			Beat();
+		}
+
 		public void Disconnect()
 		{
 			GameRoom r = current;
+			inbox.Clear();
 			if (r == null) return;
 			current = null;
 			r.token++;
@@ -141,6 +175,8 @@ namespace ZalladexConnection
 			if (unfinished != null) Close(unfinished);
 			if (current != null) Close(current);
 			unfinished = current = null;
+			inbox.Clear();
+			dropped = false;
 		}
 
 		void Close(GameRoom r)
@@ -152,8 +188,44 @@ namespace ZalladexConnection
 
 		internal void Deliver(GameRoom r, string json)
 		{
-			if (current == r && receiver != null)
-				receiver(JSONNode.Parse(json) as JSONClass);
+			if (current != r) return;
+			if (Engine.focused && inbox.Count == 0) { if (receiver != null) receiver(JSONNode.Parse(json) as JSONClass); return; }
+			inbox.Add(json);
+			Beat();
+		}
+
+		// the heartbeat, every frame while connected (restarted if a scene load dropped it)
+		void Beat()
+		{
+			if (beating && Engine.time - lastBeat < 0.2f) return;
+			beating = true;
+			lastBeat = Engine.time;
+			int g = ++beatGen;
+			Engine.Schedule(() => Beat(g));
+		}
+
+		void Beat(int g)
+		{
+			if (g != beatGen) return;
+			lastBeat = Engine.time;
+			if (!Engine.focused)
+			{
+				if (awaySince < 0) awaySince = Engine.time;
+				if (current != null && Engine.time - awaySince >= timeout) { Disconnect(); dropped = true; }
+			}
+			else
+			{
+				awaySince = -1;
+				if (dropped) { dropped = false; if (disconnectCB != null) disconnectCB(); }
+				while (inbox.Count > 0 && current != null)
+				{
+					string json = inbox[0];
+					inbox.RemoveAt(0);
+					if (receiver != null) receiver(JSONNode.Parse(json) as JSONClass);
+				}
+			}
+			if (current != null || dropped || inbox.Count > 0) Engine.Schedule(() => Beat(g));
+			else beating = false;
 		}
 
 		static void Reply(NetworkJsonCallback cb, string json)

@@ -1,36 +1,3 @@
-using UnityEngine;
-
-public class TitleItem : MonoBehaviour
+public class TitleItem : CarouselItem
 {
-	public UISprite icon;
-	public UISprite selectMark;
-
-	string key;
-	bool selected;
-
-	public void Setup(string key, bool selected)
-	{
-		this.key = key;
-		this.selected = selected;
-		icon.spriteName = key;
-	}
-
-	public void Init()
-	{
-		transform.localScale = Vector3.one;
-		SetSelect(selected);
-	}
-
-	public void SetSelect(bool selected)
-	{
-		this.selected = selected;
-		if (string.IsNullOrEmpty(selectMark.spriteName))
-			selectMark.spriteName = "selected";
-		selectMark.gameObject.SetActive(selected);
-	}
-
-	public string GetKeyText()
-	{
-		return key;
-	}
 }

@@ -1,36 +1,7 @@
-using UnityEngine;
-
-public class FaceImageItem : MonoBehaviour
+public class FaceImageItem : CarouselItem
 {
-	public UISprite m_FaceImageItemIcon;
-	public UISprite selectMark;
-
-	string key;
-	bool selected;
-
-	public void Setup(string iconKey, string key, bool selected)
+	public UISprite m_FaceImageItemIcon
 	{
-		this.key = key;
-		this.selected = selected;
-		m_FaceImageItemIcon.spriteName = key;
-	}
-
-	public void Init()
-	{
-		transform.localScale = Vector3.one;
-		SetSelect(selected);
-	}
-
-	public void SetSelect(bool selected)
-	{
-		this.selected = selected;
-		if (string.IsNullOrEmpty(selectMark.spriteName))
-			selectMark.spriteName = "selected";
-		selectMark.gameObject.SetActive(selected);
-	}
-
-	public string GetKeyText()
-	{
-		return key;
+		get { return icon; }
 	}
 }
