@@ -16,6 +16,12 @@ public class TableTests
 	static MjGameControl Table { get { return MjGameControl.instance; } }
 	static double Coins(string label) { return string.IsNullOrEmpty(label) ? 0 : double.Parse(label.Replace(",", "")); }
 
+	static void Until(Func<bool> done, string taps = "")
+	{
+		for (int i = 0; i < 300 && !done(); i++)
+			Game.Run(taps + "wait 0.1");
+	}
+
 	static void StartStage(string stage = "Stage[0]")
 	{
 		Game.Run("tap Checkin/Close\ntap Lobby/Buttons/MainHall\ntap MainHall/" + stage + "\nwait 12");
@@ -77,20 +83,20 @@ public class TableTests
 		Game.Start();
 		Game.Run("tap Checkin/Close\ntap Lobby/Buttons/MainHall\ntap MainHall/Stage[0]\nwait 3");
 		Assert.Equal(MjSave.instance.playerName, Game.Show("Table/Tag0/Name"));
-		Assert.Equal(MjGameControl.playerNames[1], Game.Show("Table/Tag1/Name"));
+		for (int seat = 1; seat < 4; seat++)	// the AI players carry names from the leaderboard
+			Assert.Contains(GameServer.BotPlayers, b => b.nick.Split('|')[0] == Game.Show("Table/Tag" + seat + "/Name"));
 		Assert.True(On("Table/Banner"));
-		for (int i = 0; i < 200 && !Table.players.All(h => h.started); i++)
-			Game.Run("wait 0.1");
+		Until(() => Table.players.All(h => h.started));
 		foreach (MjHand hand in Table.players)	// dealt: 16 tiles, the dealer 17, flowers replaced
 		{
 			Assert.Equal(hand.seat == MjGameControl.east ? 17 : 16, hand.Hand.Count(t => t != 0));
 			Assert.DoesNotContain(hand.Hand, t => t.isFlower);
 		}
+		Assert.Equal("29,350", Game.Show("Table/HUD/Coins"));
 		UILabel tilesLeft = Engine.Find("Table/TilesLeft").GetComponent<UILabel>();
 		int left = int.Parse(tilesLeft.text);
 		MjHand me = Table.players[0];
-		for (int i = 0; i < 200 && !me.discardTurn; i++)
-			Game.Run("tap Table/Meld/cancel\nwait 0.5");
+		Until(() => me.discardTurn, "tap Table/Meld/cancel\n");
 		int count = me.Hand.Count(t => t != 0);
 		string face = Game.Show("Table/Hand0/stand[0]");
 		Game.Run("tap Table/Hand0/stand[0]");
@@ -108,8 +114,7 @@ public class TableTests
 		Game.Start();
 		StartStage();
 		MjHand me = Table.players[0];
-		for (int i = 0; i < 200 && (me.discardTurn || Table.melding || !me.started); i++)
-			Game.Run("tap Table/Meld/cancel\ntap Table/Hand0/stand[0]\nwait 0.3");
+		Until(() => me.started && !me.discardTurn && !Table.melding, "tap Table/Meld/cancel\ntap Table/Hand0/stand[0]\n");
 		List<MjTile> before = me.Hand.Where(t => t != 0).ToList();
 		Game.Run("tap Table/Hand0/stand[0]\ntap Table/Hand0/stand[1]");
 		Assert.All(before, t => Assert.Contains(t, me.Hand));
@@ -344,11 +349,12 @@ public class TableTests
 		Assert.True(On("Table/StartHand"));
 		Game.Run("tap Table/StartHand/SH001");
 		Assert.Equal("qty2", Game.Show("Table/StartHand/Qty"));
-		Game.Run("tap Table/StartHand/Use\nwait 5");
+		Game.Run("tap Table/StartHand/Use");
 		Assert.Equal(1, GameServer.account.items["SH001"]);
+		Until(() => On("Table/GodMode"));
+		Assert.True(On("Table/GodMode"));
 		MjHand me = Table.players[0];
 		Assert.Contains(Enumerable.Range(0, 3), s => me.Hand.Count(t => t != 0 && t.suit == s) >= 9);	// nine of one suit
-		Assert.True(On("Table/GodMode"));
 		Game.Run("tap Table/Hand0/stand[0]\ntap Table/Hand0/stand[1]");
 		Assert.Equal("2", Game.Show("Table/GodMode/Cost"));
 		Game.Run("tap Table/GodMode/Change\ntap Confirm/OK\nwait 1");
