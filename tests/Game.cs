@@ -26,6 +26,12 @@ static class Game
 		return Player.Run(commands);
 	}
 
+	public static bool Active(string path)
+	{
+		GameObject g = Engine.Find(path);
+		return (object)g != null && g.activeInHierarchy;
+	}
+
 	// what `show PATH` prints for the object itself
 	public static string Show(string path)
 	{

@@ -10,11 +10,6 @@ using ZalladexConnection;
 // played from the start with the player's commands.
 public class LobbyTests
 {
-	static bool Active(string path)
-	{
-		GameObject g = Engine.Find(path);
-		return (object)g != null && g.activeInHierarchy;
-	}
 
 	static string Sprite(string path)
 	{
@@ -48,11 +43,11 @@ public class LobbyTests
 	public void LaunchOpensCheckinElseAnUnreadMailElseOffersTheUnfinishedGame()
 	{
 		Game.Start();
-		Assert.True(Active("Checkin"));
+		Assert.True(Game.Active("Checkin"));
 		Game.Run("tap Checkin/Close\nwait 1\n" + Relogin);   // the same day, no mail, no game
-		Assert.False(Active("Checkin"));
-		Assert.False(Active("Mail"));
-		Assert.True(Active("Lobby"));
+		Assert.False(Game.Active("Checkin"));
+		Assert.False(Game.Active("Mail"));
+		Assert.True(Game.Active("Lobby"));
 
 		// the app ends in an online hand, and an unread mail waits: at the next start the mail wins
 		Game.Run("tap Lobby/Buttons/Rooms\nwait 1\ntap Rooms/List/Room(Clone)[0]\nwait 10");
@@ -62,15 +57,15 @@ public class LobbyTests
 		GameServer.account.mail.Add(new MailItem { id = 1, from = "AhLong", msg = "hi" });
 		MjStart.Load(Game.playerName);
 		Game.Run("wait 1");
-		Assert.True(Active("Mail"));
-		Assert.True(Active("Lobby"));
+		Assert.True(Game.Active("Mail"));
+		Assert.True(Game.Active("Lobby"));
 		Assert.NotNull(MultiplayerNetwork.instance.unfinished);
 
 		GameServer.account.mail[0].isRead = true;
 		MjStart.Load(Game.playerName);
 		Game.Run("wait 3");
-		Assert.False(Active("Mail"));
-		Assert.False(Active("Lobby"));   // back at the table
+		Assert.False(Game.Active("Mail"));
+		Assert.False(Game.Active("Lobby"));   // back at the table
 		Assert.Null(MultiplayerNetwork.instance.unfinished);
 		Assert.Same(room, MultiplayerNetwork.instance.current);
 		Assert.True(Game.Run("show Table/Hand0").Split('\n').Count(l => l.Contains("/stand")) >= 16);
@@ -100,7 +95,7 @@ public class LobbyTests
 				GameServer.timeOffsetSeconds += 86400;
 				if (d == 4) GameServer.account.mail.Add(new MailItem { id = 1, from = "AhLong", msg = "hi" });
 				Game.Run(Relogin);
-				Assert.True(Active("Checkin"));
+				Assert.True(Game.Active("Checkin"));
 			}
 		}
 		finally { GameServer.timeOffsetSeconds = 0; }
@@ -111,10 +106,10 @@ public class LobbyTests
 		Assert.Equal("earn [0000D4]SPY001", TextEffect.lastNotice);
 		Assert.Equal("tick", Game.Show("Checkin/Days/day[4]/Tick"));
 		Assert.Null(Game.Show("Checkin/Days/day[5]/Tick"));
-		Assert.False(Active("Mail"));
+		Assert.False(Game.Active("Mail"));
 
 		Game.Run("tap Checkin/Close\nwait 1");
-		Assert.True(Active("Mail"));
+		Assert.True(Game.Active("Mail"));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -158,16 +153,16 @@ public class LobbyTests
 		Assert.Equal("FaceImage05", Game.Show("Lobby/HUD/Face"));
 
 		Game.Run("tap Profile/BindFB\nwait 1");
-		Assert.False(Active("Profile/BindFB"));
+		Assert.False(Game.Active("Profile/BindFB"));
 		Assert.Equal(31250, MjSave.instance.coin);
 		Assert.Equal(31250, a.coin);
 		Assert.Equal("31,250", Game.Show("Lobby/HUD/Coin"));
 		Assert.NotEqual("", a.fbID);
 
 		Game.Run("tap Profile/Close\n" + Relogin + "\ntap Lobby/Buttons/Profile");
-		Assert.False(Active("Profile/BindFB"));   // not offered again
+		Assert.False(Game.Active("Profile/BindFB"));   // not offered again
 		Game.Run("tap Profile/BindG\nwait 1");
-		Assert.False(Active("Profile/BindG"));
+		Assert.False(Game.Active("Profile/BindG"));
 		Assert.NotEqual("", a.googleID);
 		Assert.Equal(31250, a.coin);
 		Assert.Empty(Engine.errors);

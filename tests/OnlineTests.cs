@@ -9,11 +9,6 @@ using ZalladexConnection;
 // into a hand left by a disconnect, played from the start against the room-server stand-in.
 public class OnlineTests
 {
-	static bool Active(string path)
-	{
-		GameObject g = Engine.Find(path);
-		return (object)g != null && g.activeInHierarchy;
-	}
 
 	// lets game time pass in half seconds until done, at most that long
 	static bool Until(Func<bool> done, float seconds)
@@ -52,7 +47,7 @@ public class OnlineTests
 		Assert.Equal("Dewi", Game.Show("Rooms/Players/Guests"));
 
 		Game.Run("tap Rooms/List/Room(Clone)[0]\nwait 4");
-		Assert.False(Active("Rooms"));
+		Assert.False(Game.Active("Rooms"));
 		Assert.Equal(101, MultiplayerNetwork.instance.current.id);
 		Assert.Equal(Game.playerName, Game.Show("Table/Tag0/Name"));
 		Assert.Equal("AhLong", Game.Show("Table/Tag1/Name"));   // the one already waiting
@@ -94,7 +89,7 @@ public class OnlineTests
 		Game.Run("tap CheatRooms/List/Room(Clone)[0]");
 		Assert.Equal(106, MultiplayerNetwork.instance.current.id);
 		Assert.Equal(3, MainHall.godMode);
-		Assert.True(Until(() => Active("Table/GodMode"), 30));   // the swap at the deal
+		Assert.True(Until(() => Game.Active("Table/GodMode"), 30));   // the swap at the deal
 		Assert.False(Engine.Find("Table/Cheat/Special").activeSelf);
 		Assert.Empty(Engine.errors);
 	}
@@ -106,19 +101,19 @@ public class OnlineTests
 		Game.Run("tap Checkin/Close\ntap Lobby/Buttons/Rooms\nwait 1\ntap Rooms/Create\ntap CreateRoom/Private\ntap CreateRoom/Games2\ntap CreateRoom/Time3\ntap CreateRoom/Standard\ntap CreateRoom/Stake6");
 		Assert.Equal("SetBtn_On", Game.Show("CreateRoom/Games2"));
 		Assert.Equal("SetBtn_Off", Game.Show("CreateRoom/Games1"));
-		Assert.True(Active("CreateRoom/Shop"));   // 300000 coins are more than the wallet
+		Assert.True(Game.Active("CreateRoom/Shop"));   // 300000 coins are more than the wallet
 		Assert.Equal("300000", Game.Show("CreateRoom/Need/Coins300000"));
 
 		Game.Run("tap CreateRoom/Confirm\nwait 0.5");
 		GameRoom room = MultiplayerNetwork.instance.current;
 		Assert.Equal(new[] { 12, 3, 0 }, new[] { room.roomType, room.timeLimit, room.mode });
 		Assert.Equal(int.Parse(GameServer.playerInfo.pid.Replace(".", "")), room.host);
-		Assert.True(Active("Table/WaitPlayers"));
-		Assert.True(Active("Table/Leave"));
+		Assert.True(Game.Active("Table/WaitPlayers"));
+		Assert.True(Game.Active("Table/Leave"));
 
 		Assert.True(Until(() => Game.Show("Table/Tag3/Name") != null, 20));   // three bots came
 		Assert.True(Until(() => Lines("Table/Hand0", "/stand").Length >= 16, 30));
-		Assert.False(Active("Table/WaitPlayers"));
+		Assert.False(Game.Active("Table/WaitPlayers"));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -129,7 +124,7 @@ public class OnlineTests
 		Game.Run("tap Checkin/Close\ntap Lobby/Buttons/CreateRoom\ntap CreateRoom/Confirm\nwait 0.5");
 		GameRoom room = MultiplayerNetwork.instance.current;
 		Game.Run("tap Table/Leave\nwait 3");
-		Assert.True(Active("Lobby"));
+		Assert.True(Game.Active("Lobby"));
 		Assert.Null(MultiplayerNetwork.instance.current);
 		Assert.DoesNotContain(room, MultiplayerNetwork.instance.rooms);
 		Assert.Empty(Engine.errors);
@@ -148,17 +143,17 @@ public class OnlineTests
 		Assert.Equal(before + 1, Lines("Table/Discard", ": " + face).Length);
 
 		Game.Run("tap Table/HUD/Auto");
-		Assert.True(Active("Table/AutoOff"));
-		Assert.True(Until(() => Active("Scoring"), 400));
+		Assert.True(Game.Active("Table/AutoOff"));
+		Assert.True(Until(() => Game.Active("Scoring"), 400));
 		Game.Run("wait 3");
 		Assert.NotEmpty(Game.Show("Scoring/Items"));
-		Assert.True(Active("Scoring/Next"));
+		Assert.True(Game.Active("Scoring/Next"));
 
 		Game.Run("tap Scoring/Next\nwait 3");
-		Assert.False(Active("Scoring"));
+		Assert.False(Game.Active("Scoring"));
 		Assert.True(Until(() => Lines("Table/Hand0", "/stand").Length >= 16, 20));
 		Game.Run("tap Table/AutoOff");
-		Assert.True(Active("Table/AutoOn"));
+		Assert.True(Game.Active("Table/AutoOn"));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -178,15 +173,15 @@ public class OnlineTests
 	public void ChatShowsABubbleThatFades()
 	{
 		Join("Rooms", 0);
-		Assert.True(Until(() => Active("Table/Emoji/Open"), 30));
+		Assert.True(Until(() => Game.Active("Table/Emoji/Open"), 30));
 		Game.Run("tap Table/Emoji/Open\ntap Table/Emoji/Chat/T03\nwait 0.2");
 		Assert.Equal("準備聽牌!", Game.Show("Table/Emoji/Say0"));
-		Assert.False(Active("Table/Emoji/Chat"));
+		Assert.False(Game.Active("Table/Emoji/Chat"));
 		Game.Run("tap Table/Emoji/Open\ntap Table/Emoji/Chat/E05\nwait 0.2");
 		Assert.Equal("Alto_Express_5", Game.Show("Table/Emoji/Emo0"));
 		Game.Run("wait 3");
-		Assert.False(Active("Table/Emoji/Say0"));
-		Assert.False(Active("Table/Emoji/Emo0"));
+		Assert.False(Game.Active("Table/Emoji/Say0"));
+		Assert.False(Game.Active("Table/Emoji/Emo0"));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -194,9 +189,9 @@ public class OnlineTests
 	static void CheatRoomTurn()
 	{
 		Join("CheatRooms", 0);
-		Assert.True(Until(() => Me.started && Active("Table/GodMode"), 30));
+		Assert.True(Until(() => Me.started && Game.Active("Table/GodMode"), 30));
 		Game.Run("tap Table/GodMode/Start");
-		Assert.True(Until(() => Active("Table/CheatButton"), 120));
+		Assert.True(Until(() => Game.Active("Table/CheatButton"), 120));
 	}
 
 	static string[] Faces()
@@ -214,12 +209,12 @@ public class OnlineTests
 		Game.Run("tap Table/Cheat/SPY003");   // none owned
 		Assert.Equal("qty0", Game.Show("Table/Cheat/Qty"));
 		Assert.Contains("disabled: Table/Cheat/Use", Game.Run("tap Table/Cheat/Use\nwait 1"));
-		Assert.True(Active("Table/Cheat"));
+		Assert.True(Game.Active("Table/Cheat"));
 
 		Assert.Empty(Lines("Table/Hand1", "standL"));
 		Game.Run("tap Table/Cheat/SPY001\ntap Table/Cheat/Use\nwait 1");
 		Assert.Equal(2, GameServer.ItemList["SPY001"].AsInt);
-		Assert.False(Active("Table/Cheat"));
+		Assert.False(Game.Active("Table/Cheat"));
 		Assert.InRange(Lines("Table/Hand1", "standL").Length, 1, 8);   // up to 8 of each opponent's tiles
 		Assert.Empty(Engine.errors);
 	}
@@ -242,7 +237,7 @@ public class OnlineTests
 	public void TileSwapPaysGemsAndDoublesThePrice()
 	{
 		Join("CheatRooms", 0);
-		Assert.True(Until(() => Me.started && Active("Table/GodMode"), 30));   // dealt, flowers replaced
+		Assert.True(Until(() => Me.started && Game.Active("Table/GodMode"), 30));   // dealt, flowers replaced
 		string[] hand = Lines("Table/Hand0", "/stand");
 		Game.Run("tap Table/Hand0/stand[0]\ntap Table/Hand0/stand[1]");
 		Assert.Equal("2", Game.Show("Table/GodMode/Cost"));
@@ -256,7 +251,7 @@ public class OnlineTests
 		Game.Run("tap Table/Hand0/stand[3]");
 		Assert.Equal("2", Game.Show("Table/GodMode/Cost"));   // the second round costs double
 		Game.Run("tap Table/GodMode/Start\nwait 1");
-		Assert.False(Active("Table/GodMode"));
+		Assert.False(Game.Active("Table/GodMode"));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -266,16 +261,16 @@ public class OnlineTests
 		Join("Rooms", 0);
 		Assert.True(Until(() => Lines("Table/Discard", "faceup").Length >= 2, 60));
 		Game.Run("focus off\nwait 60\nfocus on");   // longer than the server's timeout
-		Assert.True(Active("Lobby"));
+		Assert.True(Game.Active("Lobby"));
 		Assert.Equal("confirmResumeGame", Game.Show("Confirm/Text"));
 		Assert.Empty(Lines("Table/Discard", "faceup"));
 		Assert.NotNull(MultiplayerNetwork.instance.unfinished);   // the server keeps the hand
 
 		Game.Run("tap Confirm/OK\nwait 3");
-		Assert.False(Active("Lobby"));
+		Assert.False(Game.Active("Lobby"));
 		Assert.True(Lines("Table/Discard", "faceup").Length >= 2);
 		Assert.True(Lines("Table/Hand0", "/stand").Length >= 16);
-		Assert.True(Until(() => Me.discardTurn || Active("Scoring"), 60));   // the hand goes on
+		Assert.True(Until(() => Me.discardTurn || Game.Active("Scoring"), 60));   // the hand goes on
 		Assert.Empty(Engine.errors);
 	}
 
@@ -290,7 +285,7 @@ public class OnlineTests
 		Game.Run("focus on\nwait 3");
 		Assert.Equal(before, away);   // the app was paused
 		Assert.True(Lines("Table/Discard", "faceup").Length > before);
-		Assert.False(Active("Confirm"));
+		Assert.False(Game.Active("Confirm"));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -300,9 +295,9 @@ public class OnlineTests
 		Join("Rooms", 0);
 		Assert.True(Until(() => Lines("Table/Discard", "faceup").Length >= 2, 60));
 		Game.Run("focus off\nwait 60\nfocus on\ntap Confirm/Cancel\nwait 1");
-		Assert.True(Active("Lobby"));
+		Assert.True(Game.Active("Lobby"));
 		Game.Run("tap Lobby/Buttons/Logout\ntap Confirm/OK\nwait 5");
-		Assert.False(Active("Lobby"));
+		Assert.False(Game.Active("Lobby"));
 		Assert.True(Lines("Table/Discard", "faceup").Length >= 2);
 		Assert.Null(MultiplayerNetwork.instance.unfinished);
 		Assert.Empty(Engine.errors);

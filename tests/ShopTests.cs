@@ -9,7 +9,6 @@ using ZallaDexLogin;
 // A new account after its check-in: 30,250 coins, 50 gems, 10 credit; it owns FaceImage02, PICITD02 and PICITP02.
 public class ShopTests
 {
-	static bool On(string path) { GameObject g = Engine.Find(path); return g != null && g.activeInHierarchy; }
 
 	static void OpenMall(string category)
 	{
@@ -43,7 +42,7 @@ public class ShopTests
 		Assert.Equal("FaceImage03 x1", Game.Show("Mall/Items/Item(Clone)[0]/Name"));
 		Assert.Equal("10,250", Game.Show("Mall/Coin"));
 		Assert.Equal("10,250", Game.Show("Lobby/HUD/Coin"));
-		Assert.False(On("Mall/GemBuy"));
+		Assert.False(Game.Active("Mall/GemBuy"));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -57,7 +56,7 @@ public class ShopTests
 		Game.Run("pick Mall/Category 21003");
 		Assert.Equal("100 gem", Game.Show("Mall/Items/Item/Name"));
 		Assert.Equal("sg.gem.850", Game.Show("Mall/Items/Item(Clone)[4]/Price"));
-		Assert.False(On("Mall/Items/Item(Clone)[5]"));
+		Assert.False(Game.Active("Mall/Items/Item(Clone)[5]"));
 		Game.Run("pick Mall/Category 21010");
 		Assert.Equal("FaceImage02 x1", Game.Show("Mall/Items/Item/Name"));
 		Game.Run("tap Mall/Right\ntap Mall/Right\ntap Mall/Right\ntap Mall/Right\ntap Mall/Right");
@@ -91,7 +90,7 @@ public class ShopTests
 		Assert.Equal(spies + 1, GameServer.ItemList["SPY001"].AsInt);
 		Game.Run("pick Mall/Category 21003\ntap Mall/Items/Item(Clone)[1]\nwait 1");
 		Assert.Equal("sg.gem.120", ZalladexIAP.IapController.instance.lastSku);
-		Assert.False(On("Confirm"));
+		Assert.False(Game.Active("Confirm"));
 		Assert.Equal(25, GameServer.account.gem);	// the store never pays here
 		Assert.Empty(Engine.errors);
 	}
@@ -102,19 +101,19 @@ public class ShopTests
 		Game.Start();
 		OpenMall("21004");
 		Buy("Item(Clone)[1]");	// 120,000 coins for 100 gems
-		Assert.True(On("Mall/GemBuy"));
+		Assert.True(Game.Active("Mall/GemBuy"));
 		Assert.Equal(30250, GameServer.account.coin);
 		Assert.Equal(50, GameServer.account.gem);
 		Game.Run("tap Mall/GemBuy/Close\npick Mall/Category FaceImage");
 		Buy("Item(Clone)[5]");	// FaceImage08 for 30 gems
 		Buy("Item(Clone)[5]");
-		Assert.True(On("Mall/GemBuy"));
+		Assert.True(Game.Active("Mall/GemBuy"));
 		Assert.Equal(20, GameServer.account.gem);
 		Assert.Equal(20, (int)MjSave.instance.gem);
 		Assert.Equal(1, GameServer.ItemList["FaceImage08"].AsInt);
 		Game.Run("tap Mall/GemBuy/Close\ntap Mall/Items/Item\ntap Confirm/Cancel\nwait 1");
 		Assert.Equal(30250, GameServer.account.coin);
-		Assert.False(On("Mall/GemBuy"));
+		Assert.False(Game.Active("Mall/GemBuy"));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -125,7 +124,7 @@ public class ShopTests
 		OpenTab("Tables");
 		Assert.Equal("PICITD02", Game.Show("Tables/List/Item(Clone)/Icon"));
 		Game.Run("tap Tables/Left\ntap Tables/Apply");
-		Assert.True(On("Tables/List/Item(Clone)/Selected") && !On("Tables/List/Item/Selected"));
+		Assert.True(Game.Active("Tables/List/Item(Clone)/Selected") && !Game.Active("Tables/List/Item/Selected"));
 		Assert.Equal("PICITD02", Engine.Find("Table/Wall").GetComponent<SpriteRenderer>().sprite.name);
 		Assert.Equal("PICITD02", MjSave.instance.wallpaper);
 		Assert.Equal("PICITD02", PlayerPrefs.GetString("wallpaper"));
@@ -170,7 +169,7 @@ public class ShopTests
 		Game.Run("tap Faces/Apply");	// the default face
 		Assert.Equal("FaceImage01", Game.Show("Lobby/HUD/Face"));
 		Assert.Equal(0, PlayerPrefs.GetInt("faceimage"));
-		Assert.False(On("Faces"));
+		Assert.False(Game.Active("Faces"));
 		Game.Run("tap Lobby/Buttons/Mall\ntap Mall/Tabs/Faces\nwait 1\ntap Faces/List/Item(Clone)");
 		Assert.Equal("b11", MasterAudio.lastSound);
 		Game.Run("tap Faces/Apply");
@@ -188,9 +187,9 @@ public class ShopTests
 	{
 		Game.Start();
 		OpenTab("Titles");
-		Assert.True(On("Titles/List/Item(Clone)[4]") && !On("Titles/List/Item(Clone)[5]"));
+		Assert.True(Game.Active("Titles/List/Item(Clone)[4]") && !Game.Active("Titles/List/Item(Clone)[5]"));
 		Game.Run("tap Titles/List/Item(Clone)[2]\ntap Titles/Right");
-		Assert.True(On("Titles/List/Item(Clone)[1]/Selected") && !On("Titles/List/Item(Clone)[2]/Selected"));
+		Assert.True(Game.Active("Titles/List/Item(Clone)[1]/Selected") && !Game.Active("Titles/List/Item(Clone)[2]/Selected"));
 		TextWriter console = Console.Out;
 		StringWriter log = new StringWriter();
 		Console.SetOut(log);

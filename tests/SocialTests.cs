@@ -8,11 +8,6 @@ public class SocialTests
 {
 	const string Rows = "Friends/List/Rows/row";
 
-	static bool Active(string path)
-	{
-		GameObject g = Engine.Find(path);
-		return (object)g != null && g.activeInHierarchy;
-	}
 
 	static void OpenFriends()
 	{
@@ -22,7 +17,7 @@ public class SocialTests
 
 	static string[] Buttons(int row)
 	{
-		return new[] { "Delete", "Invite", "Accept", "Refuse", "Cancel", "Mail" }.Where(b => Active(Rows + "[" + row + "]/" + b)).ToArray();
+		return new[] { "Delete", "Invite", "Accept", "Refuse", "Cancel", "Mail" }.Where(b => Game.Active(Rows + "[" + row + "]/" + b)).ToArray();
 	}
 
 	[Fact]
@@ -36,8 +31,8 @@ public class SocialTests
 			new[] { "Name", "Level", "LastLogin", "TitleBack", "Title" }.Select(n => Game.Show(Rows + "[4]/" + n)));
 		Assert.Equal(new[] { "Delete", "Mail" }, Buttons(4));
 		Assert.Equal("portrait", Game.Show(Rows + "[2]/Pic"));   // Kenji has a Facebook id but no picture
-		Assert.False(Active(Rows + "[6]"));
-		Assert.False(Active("Friends/List/Empty"));
+		Assert.False(Game.Active(Rows + "[6]"));
+		Assert.False(Game.Active("Friends/List/Empty"));
 
 		Game.Run("tap " + Rows + "[0]/Accept\nwait 0.5");
 		Assert.Equal(2, GameServer.account.friends[201]);
@@ -53,8 +48,8 @@ public class SocialTests
 		OpenFriends();
 		Game.Run("tap " + Rows + "[2]/Mail");
 		Assert.Equal(203, SendMail.sendID);
-		Assert.True(Active("SendMail"));
-		Assert.False(Active("Friends"));
+		Assert.True(Game.Active("SendMail"));
+		Assert.False(Game.Active("Friends"));
 
 		Game.Run("tap Lobby/Buttons/Friends\ntap " + Rows + "[0]/Refuse");
 		Assert.Equal("askDeleteFriend", Game.Show("Confirm/Text"));
@@ -72,8 +67,8 @@ public class SocialTests
 		for (int i = 0; i < 4; i++)
 			Game.Run("tap " + Rows + "[0]/" + (i == 0 ? "Refuse" : "Delete") + "\ntap Confirm/OK\nwait 0.5");
 		Assert.Empty(GameServer.account.friends);
-		Assert.True(Active("Friends/List/Empty"));
-		Assert.False(Active("Friends/List/Rows"));
+		Assert.True(Game.Active("Friends/List/Empty"));
+		Assert.False(Game.Active("Friends/List/Rows"));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -82,17 +77,17 @@ public class SocialTests
 	{
 		OpenFriends();
 		Game.Run("tap Friends/List/ToSearch");
-		Assert.False(Active("Friends/List"));
+		Assert.False(Game.Active("Friends/List"));
 		Assert.Equal("Wei", Game.Show("Friends/Search/Rows/row[0]/Name"));
 		Assert.Equal(new[] { "Invite" }, new[] { "Delete", "Invite", "Accept", "Refuse", "Mail" }
-			.Where(b => Active("Friends/Search/Rows/row[0]/" + b)));
+			.Where(b => Game.Active("Friends/Search/Rows/row[0]/" + b)));
 		for (int i = 0; i < 6; i++)
 			Game.Run("tap Friends/Search/Rows/row[0]/Invite\nwait 0.5");
 		Assert.Equal(Enumerable.Range(207, 6), GameServer.account.friends.Where(f => f.Value == 1).Select(f => f.Key).OrderBy(id => id));
-		Assert.False(Active("Friends/Search/Rows/row[0]"));
+		Assert.False(Game.Active("Friends/Search/Rows/row[0]"));
 
 		Game.Run("tap Friends/Tabs/List");
-		Assert.False(Active("Friends/Search"));
+		Assert.False(Game.Active("Friends/Search"));
 		Assert.Equal("Wei", Game.Show(Rows + "[2]/Name"));   // a request sent: only the invite button
 		Assert.Equal(new[] { "Invite" }, Buttons(2));
 		Assert.Equal("Tomas", Game.Show(Rows + "[6]/Name"));
@@ -114,22 +109,22 @@ public class SocialTests
 	{
 		Game.Start();
 		Game.Run("tap Checkin/Close\ntap Lobby/Buttons/Guild");
-		Assert.False(Active("Guild/Mine"));
+		Assert.False(Game.Active("Guild/Mine"));
 		Assert.Equal(new[] { "Red Phoenix", "Wei", "88,040", "21/36", "2." },
 			new[] { "Name", "Master", "Score", "Members", "Rank" }.Select(n => Game.Show("Guild/List/Items/Item[1]/" + n)));
 		Assert.Equal("36/36", Game.Show("Guild/List/Items/Item[0]/Members"));
-		Assert.False(Active("Guild/List/Items/Item[0]/Join"));   // full
-		Assert.True(Active("Guild/List/Items/Item[3]/Join"));
+		Assert.False(Game.Active("Guild/List/Items/Item[0]/Join"));   // full
+		Assert.True(Game.Active("Guild/List/Items/Item[3]/Join"));
 
 		Game.Run("tap Guild/List/Items/Item[1]");
 		Assert.StartsWith("Red Phoenix\nguildMaster Wei", Engine.Find("Guild/List/Details").GetComponent<UILabel>().text);
 
 		Game.Run("tap Guild/List/Items/Item[2]/Join\nwait 0.5");
 		Assert.Equal(3, GameServer.account.guildID);
-		Assert.True(Active("Guild/Mine"));
-		Assert.False(Active("Guild/List"));
+		Assert.True(Game.Active("Guild/Mine"));
+		Assert.False(Game.Active("Guild/List"));
 		Game.Run("tap Guild/Close\ntap Lobby/Buttons/Guild");
-		Assert.True(Active("Guild/Mine"));   // a member sees the guild straight away
+		Assert.True(Game.Active("Guild/Mine"));   // a member sees the guild straight away
 		Assert.Empty(Engine.errors);
 	}
 

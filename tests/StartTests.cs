@@ -4,11 +4,6 @@ using Xunit;
 // Issue "The start": the scene loads through the start code, logs in and shows the lobby; every panel opens with a tap.
 public class StartTests
 {
-	static bool Active(string path)
-	{
-		GameObject g = Engine.Find(path);
-		return (object)g != null && g.activeInHierarchy;
-	}
 
 	[Fact]
 	public void TheStartShowsTheLobbyAndEveryPanelOpensWithATap()
@@ -20,7 +15,7 @@ public class StartTests
 		Assert.Equal("30,250", Game.Show("Lobby/HUD/Coin"));   // 30,000 and the first day's check-in
 		Assert.Equal("50", Game.Show("Lobby/HUD/Gem"));
 		Assert.Equal("10", Game.Show("Lobby/HUD/Credit"));
-		Assert.True(Active("Checkin"));   // a new day
+		Assert.True(Game.Active("Checkin"));   // a new day
 		Assert.Equal("tick", Game.Show("Checkin/Days/day[0]/Tick"));
 
 		string[] panels = { "Daily", "Profile", "Bank", "Invite", "Mail", "Mall", "Friends", "Guild",
@@ -28,19 +23,19 @@ public class StartTests
 		foreach (string p in panels)
 		{
 			Game.Run("tap Lobby/Buttons/" + p + "\nwait 1");
-			Assert.True(Active(p), p);
+			Assert.True(Game.Active(p), p);
 		}
-		Assert.False(Active("CreateRoom"));   // one panel at a time
+		Assert.False(Game.Active("CreateRoom"));   // one panel at a time
 		Game.Run("tap Lobby/Buttons/Checkin");
-		Assert.False(Active("Checkin"));   // its button closes it again
+		Assert.False(Game.Active("Checkin"));   // its button closes it again
 
 		foreach (string tab in new[] { "Tables", "TileBacks", "Faces", "Titles" })
 		{
 			Game.Run("tap Lobby/Buttons/Mall\ntap Mall/Tabs/" + tab);
-			Assert.True(Active(tab), tab);
+			Assert.True(Game.Active(tab), tab);
 		}
 		Game.Run("tap Titles/Close");
-		Assert.False(Active("Titles"));
+		Assert.False(Game.Active("Titles"));
 		Assert.Empty(Engine.errors);
 	}
 }

@@ -12,7 +12,6 @@ public class TableTests
 {
 	const double NewCoins = 30250, Entry = 900;	// a new account after its check-in; stage 9 (tai 300, base 900) is Stage[0]
 
-	static bool On(string path) { GameObject g = Engine.Find(path); return g != null && g.activeInHierarchy; }
 	static MjGameControl Table { get { return MjGameControl.instance; } }
 	static double Coins(string label) { return string.IsNullOrEmpty(label) ? 0 : double.Parse(label.Replace(",", "")); }
 
@@ -30,10 +29,10 @@ public class TableTests
 	// taps for the player as a user would: any win offered, else cancel a claim, else discard the first tile
 	static void PlayHand()
 	{
-		for (int i = 0; i < 400 && !On("Scoring"); i++)
+		for (int i = 0; i < 400 && !Game.Active("Scoring"); i++)
 			Game.Run("tap Table/Meld/win\ntap Table/Meld/selfWin\ntap Table/Meld/cancel\ntap Table/Hand0/stand[0]\nwait 2");
 		Game.Run("wait 15");
-		Assert.True(On("Scoring/Quit"));
+		Assert.True(Game.Active("Scoring/Quit"));
 	}
 
 	// plays hands until another player wins (the check button shows)
@@ -41,12 +40,12 @@ public class TableTests
 	{
 		StartStage();
 		PlayHand();
-		for (int i = 0; i < 12 && !On("Scoring/Check"); i++)
+		for (int i = 0; i < 12 && !Game.Active("Scoring/Check"); i++)
 		{
 			Game.Run("tap Scoring/Next");
 			PlayHand();
 		}
-		Assert.True(On("Scoring/Check"));
+		Assert.True(Game.Active("Scoring/Check"));
 	}
 
 	[Fact]
@@ -63,7 +62,7 @@ public class TableTests
 		Assert.Equal(NewCoins - Entry, MjSave.instance.coin);
 		Assert.Equal(NewCoins - Entry, GameServer.account.coin);
 		Assert.Equal(xp + 40, GameServer.account.xp);
-		Assert.True(On("Table") && !On("MainHall") && !On("Lobby/HUD"));
+		Assert.True(Game.Active("Table") && !Game.Active("MainHall") && !Game.Active("Lobby/HUD"));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -74,7 +73,7 @@ public class TableTests
 		Game.Run("tap Checkin/Close\ntap Lobby/Buttons/MainHall\ntap MainHall/Stage[2]\nwait 1");
 		Assert.Equal(Color.grey, Engine.Find("MainHall/Stage[2]").GetComponent<UISprite>().color);
 		Assert.Equal(NewCoins, MjSave.instance.coin);
-		Assert.True(On("MainHall") && !On("Table"));
+		Assert.True(Game.Active("MainHall") && !Game.Active("Table"));
 	}
 
 	[Fact]
@@ -85,7 +84,7 @@ public class TableTests
 		Assert.Equal(MjSave.instance.playerName, Game.Show("Table/Tag0/Name"));
 		for (int seat = 1; seat < 4; seat++)	// the AI players carry names from the leaderboard
 			Assert.Contains(GameServer.BotPlayers, b => b.nick.Split('|')[0] == Game.Show("Table/Tag" + seat + "/Name"));
-		Assert.True(On("Table/Banner"));
+		Assert.True(Game.Active("Table/Banner"));
 		Until(() => Table.players.All(h => h.started));
 		foreach (MjHand hand in Table.players)	// dealt: 16 tiles, the dealer 17, flowers replaced
 		{
@@ -147,10 +146,10 @@ public class TableTests
 		Assert.Equal(wallet, GameServer.account.coin);
 		Assert.Equal(hands, GameServer.account.played);
 		Game.Run("tap Scoring/Next\nwait 12");
-		Assert.True(!On("Scoring") && On("Table/Hand0/stand"));
+		Assert.True(!Game.Active("Scoring") && Game.Active("Table/Hand0/stand"));
 		PlayHand();
 		Game.Run("tap Scoring/Quit");
-		Assert.True(On("Lobby/HUD") && !On("Table") && !On("Scoring"));
+		Assert.True(Game.Active("Lobby/HUD") && !Game.Active("Table") && !Game.Active("Scoring"));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -163,7 +162,7 @@ public class TableTests
 		MjSave.instance.coin = 1000;
 		Game.Run("tap Scoring/Next");
 		Assert.Equal("cannotAfford", Game.Show("Toast/Text"));
-		Assert.True(On("Scoring") && !On("Table/Hand0"));
+		Assert.True(Game.Active("Scoring") && !Game.Active("Table/Hand0"));
 	}
 
 	[Fact]
@@ -172,7 +171,7 @@ public class TableTests
 		Game.Start();
 		PlayUntilAnotherWins();
 		Game.Run("tap Scoring/Check\nwait 1");
-		Assert.True(On("Scoring/CheckResult/False") && !On("Scoring/CheckResult/True") && !On("Scoring/Check"));
+		Assert.True(Game.Active("Scoring/CheckResult/False") && !Game.Active("Scoring/CheckResult/True") && !Game.Active("Scoring/Check"));
 		Assert.Equal(0, MjSave.instance.checkVail);
 		Assert.Equal(0, GameServer.account.checkVail);
 	}
@@ -185,7 +184,7 @@ public class TableTests
 		foreach (MjHand hand in Table.players.Skip(1).Where(h => h.checkValidWin()))
 			hand.Hand[16] = 0;	// the winner's hand without its winning tile: a false win
 		Game.Run("tap Scoring/Check\nwait 1");
-		Assert.True(On("Scoring/CheckResult/True") && !On("Scoring/CheckResult/False") && !On("Scoring/Check"));
+		Assert.True(Game.Active("Scoring/CheckResult/True") && !Game.Active("Scoring/CheckResult/False") && !Game.Active("Scoring/Check"));
 		Assert.Equal(1, MjSave.instance.checkVail);
 		Assert.Equal(1, GameServer.account.checkVail);
 	}
@@ -346,13 +345,13 @@ public class TableTests
 		MjHUD.instance.SetActive(false);
 		Table.StartGame();
 		Game.Run("wait 7");
-		Assert.True(On("Table/StartHand"));
+		Assert.True(Game.Active("Table/StartHand"));
 		Game.Run("tap Table/StartHand/SH001");
 		Assert.Equal("qty2", Game.Show("Table/StartHand/Qty"));
 		Game.Run("tap Table/StartHand/Use");
 		Assert.Equal(1, GameServer.account.items["SH001"]);
-		Until(() => On("Table/GodMode"));
-		Assert.True(On("Table/GodMode"));
+		Until(() => Game.Active("Table/GodMode"));
+		Assert.True(Game.Active("Table/GodMode"));
 		MjHand me = Table.players[0];
 		Assert.Contains(Enumerable.Range(0, 3), s => me.Hand.Count(t => t != 0 && t.suit == s) >= 9);	// nine of one suit
 		Game.Run("tap Table/Hand0/stand[0]\ntap Table/Hand0/stand[1]");
@@ -363,7 +362,7 @@ public class TableTests
 		Game.Run("tap Table/Hand0/stand[0]");
 		Assert.Equal("2", Game.Show("Table/GodMode/Cost"));	// the second round costs double
 		Game.Run("tap Table/GodMode/Start\nwait 3");
-		Assert.False(On("Table/GodMode"));
+		Assert.False(Game.Active("Table/GodMode"));
 		Assert.True(me.started);
 		PlayHand();
 		Assert.Equal(NewCoins, MjSave.instance.coin);	// god mode plays for credit
