@@ -127,7 +127,7 @@ namespace UnityEngine
 				foreach (object x in (IList)v) nl.Add(Remap(x, map));
 				return nl;
 			}
-			if (type.IsClass && type.IsSerializable && !(v is string) && !(v is Delegate))
+			if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !(v is string) && !(v is Delegate))
 			{
 				// serialised plain objects (e.g. EventDelegate) are copied, their references remapped, as Unity's clone does
 				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
