@@ -36,68 +36,36 @@ public class MjAITests {
 	}
 
 	[Fact]
-	public void CompleteHandWins () {
+	public void CompleteAndIncompleteHands () {
 		MjAI ai = Analyze (Hand ("", "1m 2m 3m 4m 5m 6m 7m 8m 9m 1s 1s 1s 5p 6p 7p E", "E"), 0);
 		Assert.NotEmpty (ai.complete);
 		MjAiSet best = ai.GetBestSet (false, false);
 		Assert.Equal (5, best.Count (g => g.Length == 3));
 		Assert.Equal (1, best.Count (g => g.Length == 2));
-	}
 
-	[Fact]
-	public void CompleteHandWithExposedMelds () {
-		MjAI ai = Analyze (Hand ("2m 3m 4m W W W", "5s 6s 7s 9p 9p 9p 1p 2p 3p N", "N"), 6);
+		ai = Analyze (Hand ("2m 3m 4m W W W", "5s 6s 7s 9p 9p 9p 1p 2p 3p N", "N"), 6);
 		Assert.NotEmpty (ai.complete);
 		Assert.Equal (4, ai.GetBestSet (true, true).Count);
+
+		Assert.Empty (Analyze (Hand ("", "1m 2m 3m 4m 5m 6m 7m 8m 9m 1s 1s 1s 5p 6p 8p E", "S"), 0).complete);
 	}
 
 	[Fact]
-	public void IncompleteHandDoesNotWin () {
-		MjAI ai = Analyze (Hand ("", "1m 2m 3m 4m 5m 6m 7m 8m 9m 1s 1s 1s 5p 6p 8p E", "S"), 0);
-		Assert.Empty (ai.complete);
+	public void WaitsOfAReadyHand () {
+		Assert.Equal (Faces ("E"), Analyze (Hand ("", "1m 2m 3m 4m 5m 6m 7m 8m 9m 1s 1s 1s 5p 6p 7p E"), 0).callingFace[999]);
+		Assert.Empty (Analyze (Hand ("", "1m 2m 3m 4m 5m 6m 7m 8m 9m 1s 1s 5s 5p 6p 8p E"), 0).callingFace);
+		// edge, middle and two-sided waits, with a melded pong before handStart
+		Assert.Equal (Faces ("3m"), Analyze (Hand ("E E E", "1m 2m 4s 5s 6s 9p 9p 9p 7m 8m 9m S S"), 3).callingFace[999]);
+		Assert.Equal (Faces ("5p"), Analyze (Hand ("E E E", "4p 6p 4s 5s 6s 9p 9p 9p 7m 8m 9m S S"), 3).callingFace[999]);
+		Assert.Equal (Faces ("4p", "7p"), Analyze (Hand ("E E E", "5p 6p 4s 5s 6s 9s 9s 9s 7m 8m 9m S S"), 3).callingFace[999]);
 	}
 
 	[Fact]
-	public void ReadyHandWithoutDrawnTileUsesKey999 () {
-		MjAI ai = Analyze (Hand ("", "1m 2m 3m 4m 5m 6m 7m 8m 9m 1s 1s 1s 5p 6p 7p E"), 0);
-		Assert.Equal (Faces ("E"), ai.callingFace[999]);
-	}
-
-	[Fact]
-	public void UnreadyHandHasNoWaits () {
-		MjAI ai = Analyze (Hand ("", "1m 2m 3m 4m 5m 6m 7m 8m 9m 1s 1s 5s 5p 6p 8p E"), 0);
-		Assert.Empty (ai.callingFace);
-	}
-
-	[Fact]
-	public void EdgeWait () {
-		MjAI ai = Analyze (Hand ("E E E", "1m 2m 4s 5s 6s 9p 9p 9p 7m 8m 9m S S"), 3);
-		Assert.Equal (Faces ("3m"), ai.callingFace[999]);
-	}
-
-	[Fact]
-	public void MiddleWait () {
-		MjAI ai = Analyze (Hand ("E E E", "4p 6p 4s 5s 6s 9p 9p 9p 7m 8m 9m S S"), 3);
-		Assert.Equal (Faces ("5p"), ai.callingFace[999]);
-	}
-
-	[Fact]
-	public void TwoSidedWait () {
-		MjAI ai = Analyze (Hand ("E E E", "5p 6p 4s 5s 6s 9s 9s 9s 7m 8m 9m S S"), 3);
-		Assert.Equal (Faces ("4p", "7p"), ai.callingFace[999]);
-	}
-
-	[Fact]
-	public void ReachDiscardLeavesReadyHand () {
+	public void ReachDiscardAndTileToThrowKeepTheHandReady () {
 		MjAI ai = Analyze (Hand ("", "1m 2m 3m 4m 5m 6m 7m 8m 9m 1s 1s 1s 5p 6p E E", "N"), 0);
 		Assert.Contains (ai.reachDiscard, t => t.face == Face ("N"));
 		Assert.Equal (Faces ("4p", "7p"), ai.callingFace[Face ("N")]);
 		Assert.False (ai.callingFace.ContainsKey (Face ("1m")));
-	}
-
-	[Fact]
-	public void TileToThrowKeepsNearlyCompleteHand () {
-		MjAI ai = Analyze (Hand ("", "1m 2m 3m 4m 5m 6m 7m 8m 9m 1s 1s 1s 5p 6p E E", "N"), 0);
 		Assert.Equal (Face ("N"), ai.TileToThrow.face);
 	}
 
@@ -105,8 +73,7 @@ public class MjAITests {
 	public void TileToThrowIsNeverAnExposedTile () {
 		MjTile[] tiles = Hand ("N N N", "1m 2m 3m 4m 5m 6m 7m 8m 9m 1s 1s 5p 6p", "N");
 		MjAI ai = Analyze (tiles, 3);
-		int idx = Array.IndexOf (tiles, ai.TileToThrow);
-		Assert.True (idx >= 3);
+		Assert.True (Array.IndexOf (tiles, ai.TileToThrow) >= 3);
 		Assert.Equal (Face ("N"), ai.TileToThrow.face);
 	}
 
@@ -119,11 +86,9 @@ public class MjAITests {
 		Assert.Equal (Faces ("3m", "5m"), groups[2].Single ().Select (t => t.face));
 		Assert.Equal (Faces ("1p", "2p"), groups[3].Single ().Select (t => t.face));
 		Assert.Equal (Faces ("5s", "6s"), groups[4].Single ().Select (t => t.face));
-	}
 
-	[Fact]
-	public void ConcealedKongIsAGroupOfFour () {
-		MjAI ai = Analyze (Hand ("", "2s 2s 2s 2s 1m 2m 3m 4m 5m 6m 7m 8m 9m 5p 6p E", "W"), 0);
+		// four of a kind in hand: a concealed kong group of four
+		ai = Analyze (Hand ("", "2s 2s 2s 2s 1m 2m 3m 4m 5m 6m 7m 8m 9m 5p 6p E", "W"), 0);
 		MjTile[] kong = ai.GetMeldable (ai.TileToThrow)[0].Single ();
 		Assert.Equal (4, kong.Length);
 		Assert.Equal (Face ("2s"), kong[0].face);
