@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using DradeRia;
+using SimpleJSON;
 
 namespace ZalladexConnection
 {
@@ -66,9 +67,9 @@ namespace ZalladexConnection
 		int cp { get { return (Array.IndexOf(order, me) - dealer + 4) % 4; } }
 		bool Asking { get { return wait == "discard" || wait == "reach" || wait == "meld"; } }
 		static int Next(int p) { return (p + 1) % 4; }
-		static int Face(int t) { return t > 136 ? t - 103 : (t - 1) / 4; }
-		static int Suit(int t) { return t > 136 ? 4 : (t - 1) / 36; }
-		static bool IsFlower(int t) { return t > 136; }
+		static int Face(int t) { return ((MjTile)t).face; }
+		static int Suit(int t) { return ((MjTile)t).suit; }
+		static bool IsFlower(int t) { return ((MjTile)t).isFlower; }
 
 		public void Seed(List<RoomSeat> s) { seeded = true; baseSeats = s; Reset(); }
 
@@ -547,12 +548,13 @@ namespace ZalladexConnection
 		public void Resume()
 		{
 			queue[0] = StartHandJson();
-			string nicks = "{" + string.Join(",", order.Select(s => RoomJson.Q(s.pid.ToString()) + ":" + RoomJson.Q(s.nick))) + "}";
+			JSONClass nicks = new JSONClass();
+			foreach (RoomSeat s in order) nicks.Add(s.pid.ToString(), new JSONData(s.nick));
 			List<object> o = new List<object> { "pid", Enumerable.Range(0, 4).Select(p => order[(dealer + p) % 4].pid), "round", round, "east", game, "timeLimit", timeLimit };
 			if (custom) o.AddRange(new object[] { "circle", circle, "game", circle });
 			Send(RoomJson.Obj("evnt", "bounty", "faces", bounty), false);
-			Send(RoomJson.Obj("evnt", "resume", "nicks", new RoomJson.Raw(nicks), "order", new RoomJson.Raw(RoomJson.Obj(o.ToArray())),
-				"queue", new RoomJson.Raw("[" + string.Join(",", queue) + "]")), false);
+			Send(RoomJson.Obj("evnt", "resume", "nicks", nicks, "order", RoomJson.Node(o.ToArray()),
+				"queue", JSONNode.Parse("[" + string.Join(",", queue) + "]")), false);
 			string k = wait, g = give;
 			int m = offered;
 			if (k == "swap") Step(1.5f, EndSwap);

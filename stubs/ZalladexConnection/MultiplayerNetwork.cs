@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text;
 using SimpleJSON;
 using UnityEngine;
 using ZallaDexLogin;
@@ -234,27 +233,32 @@ namespace ZalladexConnection
 		}
 	}
 
-	// events are written as JSON text and parsed for each delivery, so the resume queue keeps them as text
+	// events are written as JSON text (SimpleJSON's writer) and parsed for each delivery, so the resume queue keeps them as text
 	static class RoomJson
 	{
-		public class Raw { public string json; public Raw(string j) { json = j; } }
+		public static string Obj(params object[] kv) { return Node(kv).ToString(); }
 
-		public static string Obj(params object[] kv)
+		public static JSONClass Node(params object[] kv)
 		{
-			StringBuilder sb = new StringBuilder("{");
+			JSONClass o = new JSONClass();
 			for (int i = 0; i + 1 < kv.Length; i += 2)
-				sb.Append(i > 0 ? "," : "").Append(Q(kv[i])).Append(':').Append(Q(kv[i + 1]));
-			return sb.Append('}').ToString();
+				o.Add((string)kv[i], Value(kv[i + 1]));
+			return o;
 		}
 
-		public static string Q(object v)
+		static JSONNode Value(object v)
 		{
-			if (v == null) return "null";
-			if (v is Raw) return ((Raw)v).json;
-			if (v is string) return "\"" + ((string)v).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
-			if (v is bool) return (bool)v ? "true" : "false";
-			if (v is IEnumerable) return "[" + string.Join(",", ((IEnumerable)v).Cast<object>().Select(Q)) + "]";
-			return Convert.ToString(v, CultureInfo.InvariantCulture);
+			if (v == null) return new JSONData((string)null);
+			if (v is JSONNode) return (JSONNode)v;
+			if (v is string) return new JSONData((string)v);
+			if (v is bool) return new JSONData((bool)v);
+			if (v is IEnumerable)
+			{
+				JSONArray a = new JSONArray();
+				foreach (object x in (IEnumerable)v) a.Add(Value(x));
+				return a;
+			}
+			return new JSONData(Convert.ToInt32(v, CultureInfo.InvariantCulture));
 		}
 	}
 }
