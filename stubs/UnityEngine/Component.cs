@@ -25,7 +25,6 @@ namespace UnityEngine
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName) { go.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
-		public void BroadcastMessage(string methodName) { go.BroadcastMessage(methodName); }
 	}
 
 	public class Behaviour : Component
@@ -42,17 +41,11 @@ namespace UnityEngine
 				if (this is MonoBehaviour b && !Engine.deferring) Engine.Refresh(b);
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabledFlag && (object)go != null && go.activeInHierarchy; } }
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-	}
-
-	public class BoxCollider : Collider
-	{
-		public Vector3 center, size = Vector3.one;
 	}
 
 	public class Renderer : Component

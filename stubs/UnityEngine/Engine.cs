@@ -14,17 +14,15 @@ namespace UnityEngine
 		public static bool focused = true;	// false while the app is in the background (`focus off`): frames run only the Schedule'd actions of the outside world
 		public static float time { get { return (float)unscaledTime; } }
 
-		internal class Timed { public double due; public int frame, seq; public bool scaled; public Action action; public MonoBehaviour owner; public string method; public float repeat; }
+		internal class Timed { public double due; public int frame, seq; public bool scaled; public Action action; public MonoBehaviour owner; public string method; }
 
 		internal static int frameCount, seq;
 		internal static double unscaledTime, scaledTime;
 		internal static bool deferring, loadRequested;
 		internal static readonly List<GameObject> roots = new List<GameObject>();
-		internal static readonly HashSet<GameObject> persistent = new HashSet<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Timed> schedules = new List<Timed>(), invokes = new List<Timed>();
-		internal static readonly List<Object> doomed = new List<Object>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> messageCache = new Dictionary<(Type, string, int), MethodInfo>();
 
 		internal static bool IsEngineBase(Type t)
@@ -43,8 +41,7 @@ namespace UnityEngine
 			RunDue(schedules);
 			if (focused)
 			{
-				foreach (MonoBehaviour b in behaviours.ToArray())
-					if (b.isOn && !b.started) { b.started = true; Message(b, "Start", null); }
+				RunStarts();
 				foreach (MonoBehaviour b in behaviours.ToArray())
 					if (b.isOn && b.started) Message(b, "Update", null);
 				RunDue(invokes);
@@ -54,14 +51,15 @@ namespace UnityEngine
 				foreach (MonoBehaviour b in behaviours.ToArray())
 					if (b.isOn && b.started) Message(b, "LateUpdate", null);
 			}
-			while (doomed.Count > 0)
-			{
-				Object o = doomed[0];
-				doomed.RemoveAt(0);
-				if (o) Kill(o);
-			}
 			behaviours.RemoveAll(b => b.destroyed);
 			if (loadRequested) LoadScene();
+		}
+
+		// Start for every behaviour switched on since the last frame
+		internal static void RunStarts()
+		{
+			foreach (MonoBehaviour b in behaviours.ToArray())
+				if (b.isOn && !b.started) { b.started = true; Message(b, "Start", null); }
 		}
 
 		public static void Wait(float seconds)
@@ -75,9 +73,9 @@ namespace UnityEngine
 			schedules.Add(new Timed { action = action, due = unscaledTime + seconds, frame = frameCount, seq = seq++ });
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+		internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
 		{
-			invokes.Add(new Timed { owner = owner, method = method, due = scaledTime + delay, frame = frameCount, seq = seq++, scaled = true, repeat = repeat });
+			invokes.Add(new Timed { owner = owner, method = method, due = scaledTime + delay, frame = frameCount, seq = seq++, scaled = true });
 		}
 
 		static void RunDue(List<Timed> list)
@@ -89,7 +87,6 @@ namespace UnityEngine
 				if (!list.Remove(t)) continue;
 				if (t.action != null) { Guard("scheduled action", t.action); continue; }
 				if (!t.owner) continue;
-				if (t.repeat > 0) { t.due += t.repeat; t.frame = frameCount; list.Add(t); }
 				if (!Message(t.owner, t.method, null)) Report(t.owner.GetType().Name + ".Invoke", new MissingMethodException(t.owner.GetType().Name, t.method));
 			}
 		}
@@ -173,23 +170,6 @@ namespace UnityEngine
 			if (!live && b.routines.Count > 0) b.StopAllCoroutines();
 		}
 
-		internal static void Kill(Object o)
-		{
-			if (o is GameObject g)
-			{
-				End(Tree(g));
-				if ((object)g.transform.parentT != null) g.transform.parentT.children.Remove(g.transform);
-				RemoveRoot(g);
-				persistent.Remove(g);
-			}
-			else if (o is Component c && !(c is Transform))
-			{
-				if (c is MonoBehaviour b) End(b);
-				c.destroyed = true;
-				c.gameObject.components.Remove(c);
-			}
-			else if (!(o is Transform)) o.destroyed = true;
-		}
 		static void End(List<GameObject> list)
 		{
 			foreach (GameObject g in list)
@@ -230,7 +210,6 @@ namespace UnityEngine
 			if (frameCount <= c.lastFrame) return false;
 			if (c.wait is WaitForSeconds) return scaledTime >= c.resumeAt - 1e-6;
 			if (c.wait is WaitForSecondsRealtime) return unscaledTime >= c.resumeAt - 1e-6;
-			if (c.wait is CustomYieldInstruction y) return !y.keepWaiting;
 			return true;
 		}
 
@@ -253,9 +232,8 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Stop(List<Coroutine> list) { Finish(list); }
 		// Ends the coroutines, then resumes (this frame) whoever waited for them.
-		static void Finish(List<Coroutine> list)
+		internal static void Finish(List<Coroutine> list)
 		{
 			var wake = new List<Coroutine>();
 			foreach (Coroutine c in list)
@@ -278,13 +256,12 @@ namespace UnityEngine
 		{
 			loadRequested = false;
 			var old = new List<GameObject>();
-			foreach (GameObject r in roots.ToArray()) if (!persistent.Contains(r)) Tree(r, old);
+			foreach (GameObject r in roots.ToArray()) Tree(r, old);
 			End(old);
 			foreach (GameObject g in old) if (g.isRoot) RemoveRoot(g);
 			coroutines.RemoveAll(c => c.done);
 			schedules.Clear();
 			invokes.RemoveAll(i => !i.owner);
-			doomed.Clear();
 			behaviours.RemoveAll(b => b.destroyed);
 			bool was = deferring;
 			deferring = true;

@@ -53,12 +53,7 @@ namespace UnityEngine
 			if (type == typeof(Transform)) return t;
 			var c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
-			if (c is MonoBehaviour b && !Engine.deferring && activeInHierarchy)
-			{
-				b.awoken = true;
-				Engine.Message(b, "Awake", null);
-				Engine.Refresh(b);
-			}
+			Engine.Sync(this);
 			return c;
 		}
 
@@ -107,25 +102,10 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName) { Send(methodName, null); }
 		public void SendMessage(string methodName, object value) { Send(methodName, new object[] { value }); }
-		public void BroadcastMessage(string methodName) { Broadcast(methodName, null); }
-		public void BroadcastMessage(string methodName, object value) { Broadcast(methodName, new object[] { value }); }
 		void Send(string methodName, object[] args)
 		{
 			foreach (Component c in components.ToArray())
 				if (c is MonoBehaviour b && !b.destroyed) Engine.Message(b, methodName, args);
-		}
-		void Broadcast(string methodName, object[] args)
-		{
-			if (!activeInHierarchy) return;
-			Send(methodName, args);
-			foreach (Transform child in t.children.ToArray()) child.gameObject.Broadcast(methodName, args);
-		}
-
-		public static GameObject Find(string name)
-		{
-			if (name.Contains("/")) { GameObject g = Engine.Find(name); return g && g.activeInHierarchy ? g : null; }
-			foreach (GameObject g in Engine.SceneObjects()) if (g.name == name && g.activeInHierarchy) return g;
-			return null;
 		}
 	}
 }

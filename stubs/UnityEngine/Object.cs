@@ -1,4 +1,4 @@
-// Unity engine stand-in: UnityEngine.Object (names, Unity-style null, Instantiate with field remapping, Destroy).
+// Unity engine stand-in: UnityEngine.Object (names, Unity-style null, Instantiate with field remapping).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,34 +36,6 @@ namespace UnityEngine
 			var copy = (Object)original.MemberwiseClone();
 			copy.destroyed = false;
 			return (T)copy;
-		}
-
-		public static void Destroy(Object obj)
-		{
-			if (obj && !Engine.doomed.Contains(obj)) Engine.doomed.Add(obj);
-		}
-		public static void Destroy(Object obj, float t) { Engine.Schedule(() => Destroy(obj), t); }
-		public static void DestroyImmediate(Object obj) { if (obj) Engine.Kill(obj); }
-		public static void DontDestroyOnLoad(Object target)
-		{
-			GameObject g = target is Component c ? c.gameObject : target as GameObject;
-			if (g) Engine.persistent.Add(g.transform.root.gameObject);
-		}
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			T[] all = FindObjectsOfType<T>();
-			return all.Length > 0 ? all[0] : null;
-		}
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			var found = new List<T>();
-			foreach (GameObject g in Engine.SceneObjects())
-				if (g.activeInHierarchy)
-				{
-					if (g is T gt) found.Add(gt);
-					foreach (Component c in g.components) if (c is T t && !c.destroyed) found.Add(t);
-				}
-			return found.ToArray();
 		}
 
 		static Dictionary<object, object> NewMap() { return new Dictionary<object, object>(ReferenceEqualityComparer.Instance); }

@@ -21,7 +21,6 @@ namespace UnityEngine
 		// Runs the lines until "quit" or the end; every command but wait is followed by one frame.
 		public static void Run(TextReader input, TextWriter output)
 		{
-			Application.quitRequested = false;
 			string line;
 			while ((line = input.ReadLine()) != null)
 			{
@@ -30,7 +29,7 @@ namespace UnityEngine
 				bool go = Command(line, output);
 				foreach (string e in Errors()) output.WriteLine("error: " + e);
 				output.Flush();
-				if (!go || Application.quitRequested) break;
+				if (!go) break;
 			}
 		}
 
@@ -103,8 +102,7 @@ namespace UnityEngine
 			GameObject g = Target(path, output, true);
 			if ((object)g == null) return;
 			// as in Unity, a touch arrives in an Update: after the Start of what was switched on in the frame before
-			foreach (MonoBehaviour b in Engine.behaviours.ToArray())
-				if (b.isOn && !b.started) { b.started = true; Engine.Message(b, "Start", null); }
+			Engine.RunStarts();
 			g.SendMessage("OnPress", true);
 			g.SendMessage("OnPress", false);
 			g.SendMessage("OnClick");
