@@ -82,9 +82,7 @@ public static class SceneKit
 
 	public static UIButton Button(Transform parent, string name, MonoBehaviour target, string method)
 	{
-		UIButton button = Button(parent, name).AddComponent<UIButton>();
-		button.onClick.Add(new EventDelegate(target, method));
-		return button;
+		return Wire(Button(parent, name), target, method);
 	}
 
 	public static UIButton Button(GameObject parent, string name, MonoBehaviour target, string method)
@@ -94,9 +92,7 @@ public static class SceneKit
 
 	public static UIButton Button(Transform parent, string name, EventDelegate.Callback call)
 	{
-		UIButton button = Button(parent, name).AddComponent<UIButton>();
-		button.onClick.Add(new EventDelegate(call));
-		return button;
+		return Wire(Button(parent, name), call);
 	}
 
 	public static UIButton Button(GameObject parent, string name, EventDelegate.Callback call)
@@ -150,11 +146,6 @@ public static class SceneKit
 	public static UIPanel ScrollPanel(GameObject parent, string name)
 	{
 		return ScrollPanel(parent.transform, name);
-	}
-
-	public static GameObject Find(string path)
-	{
-		return Engine.Find(path);
 	}
 
 	public static CheckinButt Cell(Transform parent, string name)

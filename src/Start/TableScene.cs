@@ -157,11 +157,9 @@ public static class TableScene
 		string[] dir = { "East", "South", "West", "North" };
 		for (int i = 0; i < 4; i++)
 		{
-			gc.roundSprite[i] = Add<UILabel>(gc.roundBanner.transform, "Round" + i).gameObject;
-			gc.roundSprite[i].GetComponent<UILabel>().text = dir[i] + " wind";
+			gc.roundSprite[i] = Label(gc.roundBanner.transform, "Round" + i, dir[i] + " wind").gameObject;
 			gc.roundSprite[i].SetActive(false);
-			gc.gameSprite[i] = Add<UILabel>(gc.roundBanner.transform, "Game" + i).gameObject;
-			gc.gameSprite[i].GetComponent<UILabel>().text = dir[i] + " game";
+			gc.gameSprite[i] = Label(gc.roundBanner.transform, "Game" + i, dir[i] + " game").gameObject;
 			gc.gameSprite[i].SetActive(false);
 		}
 
@@ -290,7 +288,7 @@ public static class TableScene
 		{
 			UISprite skill = Add<UISprite>(go.transform, key);
 			skill.spriteName = "TuMiKoMiBtn_Off";
-			skill.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => c.SelectSkill(skill)));
+			Wire(skill.gameObject, () => c.SelectSkill(skill));
 		}
 		c.descrption = Label(go.transform, "Text");
 		c.qty = Label(go.transform, "Qty");

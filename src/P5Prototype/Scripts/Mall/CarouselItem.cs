@@ -30,8 +30,6 @@ public class CarouselItem : MonoBehaviour
 	public void SetSelect(bool selected)
 	{
 		this.selected = selected;
-		if (string.IsNullOrEmpty(selectMark.spriteName))
-			selectMark.spriteName = "selected";
 		selectMark.gameObject.SetActive(selected);
 	}
 

@@ -14,17 +14,8 @@ public class ConfirmationWindow : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
-		Wire(okButton, "OK", delegate(GameObject go) { OnOK(); });
-		Wire(cancelButton, "Cancel", delegate(GameObject go) { OnCancel(); });
-	}
-
-	static void Wire(GameObject button, string text, UIEventListener.VoidDelegate onClick)
-	{
-		if (button == null)
-			return;
-		UIEventListener.Get(button).onClick = onClick;
-		if (button.GetComponent<UIWidget>() == null)
-			button.AddComponent<UILabel>().text = text;
+		UIEventListener.Get(okButton).onClick = delegate(GameObject go) { OnOK(); };
+		UIEventListener.Get(cancelButton).onClick = delegate(GameObject go) { OnCancel(); };
 	}
 
 	void Start()

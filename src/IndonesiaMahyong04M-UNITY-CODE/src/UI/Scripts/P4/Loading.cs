@@ -11,8 +11,6 @@ public class Loading : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
-		if (spinner != null && string.IsNullOrEmpty(spinner.spriteName))
-			spinner.spriteName = "Loading";
 		Refresh();
 	}
 
