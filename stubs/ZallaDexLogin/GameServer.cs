@@ -249,21 +249,39 @@ namespace ZallaDexLogin
 			a.today[counter] = a.Today(counter) + 1;
 		}
 
-		static void Earn(Account a, string currency, double n)
+		// the stats a query may name; coin, gem and credit are also the wallet's currencies
+		static readonly string[] statKeys = { "coin", "topCoin", "gem", "credit", "checkVail" };
+
+		static double Stat(Account a, string key)
 		{
-			if (currency == "coin") a.coin += n;
-			else if (currency == "gem") a.gem += (int)n;
-			else if (currency == "credit") a.credit += (int)n;
-			else a.AddItem(currency, (int)n);
+			switch (key)
+			{
+			case "coin": return a.coin;
+			case "topCoin": return a.topCoin;
+			case "gem": return a.gem;
+			case "credit": return a.credit;
+			case "checkVail": return a.checkVail;
+			}
+			return 0;
+		}
+
+		static void SetStat(Account a, string key, double value)
+		{
+			switch (key)
+			{
+			case "coin": a.coin = value; break;
+			case "topCoin": a.topCoin = value; break;
+			case "gem": a.gem = (int)value; break;
+			case "credit": a.credit = (int)value; break;
+			case "checkVail": a.checkVail = (int)value; break;
+			}
 			if (a.coin > a.topCoin) a.topCoin = a.coin;
 		}
 
-		static double Wallet(Account a, string currency)
+		static void Earn(Account a, string currency, double n)
 		{
-			if (currency == "coin") return a.coin;
-			if (currency == "gem") return a.gem;
-			if (currency == "credit") return a.credit;
-			return 0;
+			if (currency == "coin" || currency == "gem" || currency == "credit") SetStat(a, currency, Stat(a, currency) + n);
+			else a.AddItem(currency, (int)n);
 		}
 
 		static void GiveReward(Account a, Reward r)
@@ -301,16 +319,8 @@ namespace ZallaDexLogin
 			Account a = account;
 			string k = query.key;
 			double n = query.amount;
-			double have;
-			switch (k)
-			{
-			case "coin": have = a.coin; break;
-			case "topCoin": have = a.topCoin; break;
-			case "gem": have = a.gem; break;
-			case "credit": have = a.credit; break;
-			case "checkVail": have = a.checkVail; break;
-			default: Reply(cb, "unknown stat " + k, null); return;
-			}
+			if (Array.IndexOf(statKeys, k) < 0) { Reply(cb, "unknown stat " + k, null); return; }
+			double have = Stat(a, k);
 			if (n < 0) { Reply(cb, "bad amount", null); return; }
 			if (query.action == StatsAction.spend)
 			{
@@ -319,15 +329,7 @@ namespace ZallaDexLogin
 			}
 			else if (query.action == StatsAction.earn) have += n;
 			else have = (k == "topCoin") ? Math.Max(have, n) : n;
-			switch (k)
-			{
-			case "coin": a.coin = have; break;
-			case "topCoin": a.topCoin = have; break;
-			case "gem": a.gem = (int)have; break;
-			case "credit": a.credit = (int)have; break;
-			case "checkVail": a.checkVail = (int)have; break;
-			}
-			if (a.coin > a.topCoin) a.topCoin = a.coin;
+			SetStat(a, k, have);
 			Reply(cb, null, have.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 
@@ -347,7 +349,7 @@ namespace ZallaDexLogin
 			ZallaDexLogin.ExchangeRate ex = exchanges.FirstOrDefault(e => e.to == item && e.receive == 1);
 			if (ex == null) { Reply(cb, "not for sale: " + item, null); return; }
 			double price = ex.pay * n;
-			if (Wallet(a, ex.from) < price) { Reply(cb, "not enough " + ex.from, null); return; }
+			if (Stat(a, ex.from) < price) { Reply(cb, "not enough " + ex.from, null); return; }
 			Earn(a, ex.from, -price);
 			a.AddItem(item, n);
 			if (ex.from == "coin") a.coinBuys++;
@@ -360,7 +362,7 @@ namespace ZallaDexLogin
 			Account a = account;
 			ZallaDexLogin.ExchangeRate ex = exchanges.FirstOrDefault(e => e.from == from && e.to == to && Math.Abs(e.pay - pay) < 1e-6);
 			if (ex == null) { Reply(cb, "no such exchange", null); return; }
-			if (Wallet(a, from) < pay) { Reply(cb, "not enough " + from, null); return; }
+			if (Stat(a, from) < pay) { Reply(cb, "not enough " + from, null); return; }
 			Earn(a, from, -pay);
 			Earn(a, to, ex.receive);
 			Reply(cb, null, ex.receive.ToString());
