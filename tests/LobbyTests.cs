@@ -10,7 +10,6 @@ using ZalladexConnection;
 // played from the start with the player's commands.
 public class LobbyTests
 {
-
 	static string Sprite(string path)
 	{
 		return Engine.Find(path).GetComponent<UISprite>().spriteName;

@@ -9,7 +9,6 @@ using ZalladexConnection;
 // into a hand left by a disconnect, played from the start against the room-server stand-in.
 public class OnlineTests
 {
-
 	// lets game time pass in half seconds until done, at most that long
 	static bool Until(Func<bool> done, float seconds)
 	{

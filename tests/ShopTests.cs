@@ -9,7 +9,6 @@ using ZallaDexLogin;
 // A new account after its check-in: 30,250 coins, 50 gems, 10 credit; it owns FaceImage02, PICITD02 and PICITP02.
 public class ShopTests
 {
-
 	static void OpenMall(string category)
 	{
 		Game.Run("tap Checkin/Close\ntap Lobby/Buttons/Mall\npick Mall/Category " + category);

@@ -8,7 +8,6 @@ public class SocialTests
 {
 	const string Rows = "Friends/List/Rows/row";
 
-
 	static void OpenFriends()
 	{
 		Game.Start();

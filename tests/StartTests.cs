@@ -4,7 +4,6 @@ using Xunit;
 // Issue "The start": the scene loads through the start code, logs in and shows the lobby; every panel opens with a tap.
 public class StartTests
 {
-
 	[Fact]
 	public void TheStartShowsTheLobbyAndEveryPanelOpensWithATap()
 	{

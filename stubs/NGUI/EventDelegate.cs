@@ -1,8 +1,5 @@
 // Stands in for NGUI's EventDelegate: an Inspector-style callback, either a delegate or a target + method name.
-using System;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
 using UnityEngine;
 
 [System.Serializable]
@@ -22,22 +19,11 @@ public class EventDelegate {
 		this.methodName = methodName;
 	}
 
-	// Target + method name: looked up by the current name on every call (callers retarget it at run time).
+	// Target + method name: looked up by the current name on every call (callers retarget it at run time), as the engine sends a message.
 	public void Execute() {
 		if (target != null && !string.IsNullOrEmpty(methodName)) {
-			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-			for (Type t = target.GetType(); t != null; t = t.BaseType) {
-				MethodInfo method = t.GetMethod(methodName, flags, null, Type.EmptyTypes, null);
-				if (method == null) continue;
-				try {
-					method.Invoke(target, null);
-				}
-				catch (TargetInvocationException e) {
-					ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-				}
-				return;
-			}
-			Debug.Log("EventDelegate: " + target.GetType().Name + " has no method " + methodName + "()");
+			if (!Engine.Message(target, methodName, null))
+				Debug.Log("EventDelegate: " + target.GetType().Name + " has no method " + methodName + "()");
 		}
 		else if (mCallback != null) {
 			mCallback();
