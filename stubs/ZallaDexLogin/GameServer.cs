@@ -148,17 +148,7 @@ namespace ZallaDexLogin
 				pid = a.pid, nick = a.name, fbID = a.fbID, googleID = a.googleID, guildID = a.guildID, guildRole = a.guildRole,
 				canCheckin = a.lastCheckin.Date < now.Date, checkinRow = CheckinRow(a), checkinRewardO = a.checkinRewardO
 			};
-			playerStats = new JSONClass();
-			playerStats["playerLvl"].AsInt = a.level;
-			playerStats["xp"].AsInt = a.xp;
-			playerStats["xphi"].AsInt = XpFor(a.level);
-			playerStats["topPoint"].AsInt = a.topPoint;
-			playerStats["win"].AsInt = a.win;
-			playerStats["coin"].AsDouble = a.coin;
-			playerStats["topCoin"].AsDouble = a.topCoin;
-			playerStats["gem"].AsInt = a.gem;
-			playerStats["credit"].AsInt = a.credit;
-			playerStats["checkVail"].AsInt = a.checkVail;
+			playerStats = Stats(a);
 			ItemList = new JSONClass();
 			foreach (KeyValuePair<string, int> kv in a.items) ItemList[kv.Key].AsInt = kv.Value;
 			Achieve = new JSONClass();
@@ -189,6 +179,22 @@ namespace ZallaDexLogin
 			GuildList = guilds.Select(g => new Guild {
 				guildID = g.guildID, guildName = g.guildName, guildMaster = g.guildMaster, weekly = g.weekly,
 				memberCount = Math.Min(36, g.memberCount + (a.guildID == g.guildID ? 1 : 0)) }).ToArray();
+		}
+
+		static JSONClass Stats(Account a)
+		{
+			JSONClass stats = new JSONClass();
+			stats["playerLvl"].AsInt = a.level;
+			stats["xp"].AsInt = a.xp;
+			stats["xphi"].AsInt = XpFor(a.level);
+			stats["topPoint"].AsInt = a.topPoint;
+			stats["win"].AsInt = a.win;
+			stats["coin"].AsDouble = a.coin;
+			stats["topCoin"].AsDouble = a.topCoin;
+			stats["gem"].AsInt = a.gem;
+			stats["credit"].AsInt = a.credit;
+			stats["checkVail"].AsInt = a.checkVail;
+			return stats;
 		}
 
 		static DailyMission MakeMission(Mission m, int count, bool collected)
@@ -557,14 +563,7 @@ namespace ZallaDexLogin
 			}
 			float xpUp = result["xpUp"].AsFloat;
 			AddXp(a, (int)((won ? 20 : 5) * (xpUp > 0 ? xpUp : 1)));
-			JSONClass reply = new JSONClass();
-			reply["coin"].AsDouble = a.coin;
-			reply["credit"].AsInt = a.credit;
-			reply["win"].AsInt = a.win;
-			reply["topPoint"].AsInt = a.topPoint;
-			reply["playerLvl"].AsInt = a.level;
-			reply["xp"].AsInt = a.xp;
-			ReplyJson(cb, null, reply);
+			ReplyJson(cb, null, Stats(a));
 		}
 
 		// guild chat: the player's guild, or the open lobby channel (0) when in none
