@@ -1,5 +1,4 @@
 // Unity engine stand-in: Component, Behaviour, Collider, Renderer, SpriteRenderer.
-using System;
 
 namespace UnityEngine
 {
@@ -18,13 +17,8 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>() ?? go.AddComponent<Collider>(); } }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName) { go.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
