@@ -17,7 +17,6 @@ namespace SimpleJSON
 		public virtual string Value { get { return ""; } set { Assign(value, value == null ? JSONKind.Null : JSONKind.String); } }
 		public virtual void Add(string aKey, JSONNode aItem) { }
 		public void Add(JSONNode aItem) { Add(null, aItem); }
-		public virtual JSONNode Remove(string aKey) { return null; }
 		protected internal virtual void Assign(string text, JSONKind kind) { }
 
 		public virtual double AsDouble
@@ -203,7 +202,6 @@ namespace SimpleJSON
 		}
 		public override int Count { get { return keys.Count; } }
 		public string getKeyAt(int index) { return keys[index]; }
-		public IEnumerable<string> Keys { get { return keys; } }
 		public override string Value { get { return ToString(); } set { } }
 
 		public override void Add(string aKey, JSONNode aItem)
@@ -212,14 +210,6 @@ namespace SimpleJSON
 			if (ReferenceEquals(aItem, null)) aItem = new JSONData((string)null);
 			if (!dict.ContainsKey(aKey)) keys.Add(aKey);
 			dict[aKey] = aItem;
-		}
-		public override JSONNode Remove(string aKey)
-		{
-			JSONNode n;
-			if (aKey == null || !dict.TryGetValue(aKey, out n)) return null;
-			dict.Remove(aKey);
-			keys.Remove(aKey);
-			return n;
 		}
 
 		public override void Write(StringBuilder sb)
@@ -298,7 +288,6 @@ namespace SimpleJSON
 			if (ReferenceEquals(made, null)) Make(aKey == null ? (JSONNode)new JSONArray() : new JSONClass());
 			made.Add(aKey, aItem);
 		}
-		public override JSONNode Remove(string aKey) { return ReferenceEquals(made, null) ? null : made.Remove(aKey); }
 		protected internal override void Assign(string text, JSONKind kind)
 		{
 			if (ReferenceEquals(made, null)) Make(new JSONData(text, kind));
