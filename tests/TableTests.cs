@@ -52,7 +52,7 @@ public class TableTests
 	public void StageSelectPaysEntryAndStartsTheGame()
 	{
 		Game.Start();
-		int xp = GameServer.account.xp;
+		int xp = GameServer.account.xp, walletXp = MjSave.instance.xp;
 		Game.Run("tap Checkin/Close\ntap Lobby/Buttons/MainHall");
 		Assert.Equal("300", Game.Show("MainHall/Stage[0]/Tai"));
 		Assert.Equal("900", Game.Show("MainHall/Stage[0]/Base"));
@@ -62,6 +62,7 @@ public class TableTests
 		Assert.Equal(NewCoins - Entry, MjSave.instance.coin);
 		Assert.Equal(NewCoins - Entry, GameServer.account.coin);
 		Assert.Equal(xp + 40, GameServer.account.xp);
+		Assert.Equal(walletXp + 40, (int)MjSave.instance.xp);
 		Assert.True(Game.Active("Table") && !Game.Active("MainHall") && !Game.Active("Lobby/HUD"));
 		Assert.Empty(Engine.errors);
 	}

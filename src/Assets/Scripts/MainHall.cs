@@ -92,7 +92,7 @@ public class MainHall : MBehaviour {
     }
 
 	void OnXP(string error, string message){
-		if (error != null) {
+		if (error == null) {
 			MjSave.instance.level = (GameSecurity.safeInt) GameServer.playerStats ["playerLvl"].AsInt;
 			MjSave.instance.xp = (GameSecurity.safeInt) GameServer.playerStats ["xp"].AsInt;
 		}
