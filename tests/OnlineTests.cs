@@ -67,6 +67,7 @@ public class OnlineTests
 		Game.Run("tap Rooms/List/Room(Clone)[3]");   // private, hosted by 209, no friend
 		Assert.Equal("addHost", Game.Show("Confirm/Text"));
 		Game.Run("tap Confirm/OK\nwait 1");
+		Assert.False(Game.Active("Loading/Spinner"));   // the request is answered
 		Assert.Null(MultiplayerNetwork.instance.current);
 		Game.Run("tap Lobby/Buttons/Friends\nwait 1");
 		Assert.Single(Lines("Friends/List", "Name: Rizal"));   // 209, asked

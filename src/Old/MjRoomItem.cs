@@ -146,7 +146,7 @@ public class MjRoomItem : MBehaviour
 
     void OnInviteSent(string error, string message)
     {
-
+        Loading.Hide();
     }
 
     public void ShowPlayers()

@@ -125,6 +125,7 @@ public class CheatRoomItem : MBehaviour
 	}
 
 	void OnInviteSent(string error, string message){
+		Loading.Hide();
 	}
 
 	void OnDrag(Vector2 delta)
