@@ -92,6 +92,7 @@ public class TableTests
 			Assert.Equal(hand.seat == MjGameControl.east ? 17 : 16, hand.Hand.Count(t => t != 0));
 			Assert.DoesNotContain(hand.Hand, t => t.isFlower);
 		}
+		Assert.Equal("standLR01", Game.Show("Table/Hand1/standL[0]/back"));	// the right seat's concealed tiles show the default back
 		Assert.Equal("29,350", Game.Show("Table/HUD/Coins"));
 		UILabel tilesLeft = Engine.Find("Table/TilesLeft").GetComponent<UILabel>();
 		int left = int.Parse(tilesLeft.text);

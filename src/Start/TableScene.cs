@@ -55,14 +55,19 @@ public static class TableScene
 
 	static void BuildPrefabs()
 	{
-		foreach (string key in tileKeys)
+		// each tileKeys pool's default back: what SetTile("PICITP01") gives it, as a Unity prefab carries
+		Sprite[][] backs = { texture.stand, texture.standLR, texture.standLR, texture.standU, texture.faceUp, texture.faceUpH,
+			texture.faceUpH, texture.faceUp, texture.faceDown, texture.faceDown, texture.faceDownH };
+		for (int k = 0; k < tileKeys.Length; k++)
 		{
+			string key = tileKeys[k];
 			GameObject go = new GameObject(key);
 			SpriteSet set = go.AddComponent<SpriteSet>();
 			bool side = key == "standL" || key == "standR";
 			set.sprite = new SpriteRenderer[side ? 3 : 2];
 			set.sprite[0] = go.AddComponent<SpriteRenderer>();
 			set.sprite[1] = Add<SpriteRenderer>(go.transform, "back");
+			set.sprite[1].sprite = backs[k][0];
 			if (side) set.sprite[2] = Add<SpriteRenderer>(go.transform, "side");
 			go.AddComponent<Collider>();
 			Resources.Register("Tile/" + key, go);
