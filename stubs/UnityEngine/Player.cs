@@ -133,6 +133,7 @@ namespace UnityEngine
 			if ((object)g == null) return;
 			UIPopupList popup = g.GetComponent<UIPopupList>();
 			if (popup == null) { output.WriteLine("no popup list: " + path); return; }
+			if (!popup.items.Contains(item)) { output.WriteLine("no item " + item + " in " + path); return; }
 			popup.value = item;
 		}
 
@@ -150,7 +151,7 @@ namespace UnityEngine
 			if (view != null) view.MoveRelative(new Vector3(dx, dy, 0));
 		}
 
-		// Prints "path: what it shows" for every active object under PATH (all roots when none).
+		// Prints "path: what it shows" for every active object under PATH (all roots when none); a popup list shows its value [items].
 		static void Show(string path, TextWriter output)
 		{
 			if (path.Length == 0) { foreach (GameObject r in Engine.Kids(null)) Show(r, output); return; }
@@ -173,6 +174,7 @@ namespace UnityEngine
 				else if (c is UI2DSprite sprite2D) s = Name(sprite2D.sprite2D);
 				else if (c is UITexture texture) s = Name(texture.mainTexture);
 				else if (c is SpriteRenderer renderer && renderer.enabled) s = Name(renderer.sprite);
+				else if (c is UIPopupList popup) s = popup.value + " [" + string.Join(", ", popup.items) + "]";
 				if (!string.IsNullOrEmpty(s)) shown.Add(s.Replace("\r", "").Replace("\n", "\\n"));
 			}
 			if (shown.Count > 0) output.WriteLine(Engine.PathOf(g) + ": " + string.Join(" | ", shown));
