@@ -54,7 +54,7 @@ namespace UnityEngine
 	// Seeded (default seed 0, settable with InitState) so that runs repeat.
 	public static class Random
 	{
-		static System.Random rng = new System.Random(0);
+		static System.Random rng = new System.Random((int)DateTime.Now.Ticks);	// seeded anew each run, as Unity does; InitState makes a run repeatable
 		public static void InitState(int seed) { rng = new System.Random(seed); }
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 		public static float Range(float min, float max) { return min + (max - min) * value; }
