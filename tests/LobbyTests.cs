@@ -67,7 +67,7 @@ public class LobbyTests
 		Assert.False(Game.Active("Lobby"));   // back at the table
 		Assert.Null(MultiplayerNetwork.instance.unfinished);
 		Assert.Same(room, MultiplayerNetwork.instance.current);
-		Assert.True(Game.Run("show Table/Hand0").Split('\n').Count(l => l.Contains("/stand")) >= 16);
+		Assert.True(Game.Run("show Table/Hand0").Split('\n').Count(l => l.Contains("/stand") && !l.Contains("/back: ")) >= 16);
 		Assert.Empty(Engine.errors);
 	}
 

@@ -16,9 +16,10 @@ public class OnlineTests
 		return done();
 	}
 
+	// the lines of `show PATH` that hold part, but for tiles' backs
 	static string[] Lines(string path, string part)
 	{
-		return Game.Run("show " + path).Split('\n').Where(l => l.Contains(part)).Select(l => l.TrimEnd('\r')).ToArray();
+		return Game.Run("show " + path).Split('\n').Where(l => l.Contains(part) && !l.Contains("/back: ")).Select(l => l.TrimEnd('\r')).ToArray();
 	}
 
 	static MjHand Me { get { return MjGameControl.instance.players[0]; } }
