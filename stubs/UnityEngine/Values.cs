@@ -51,10 +51,10 @@ namespace UnityEngine
 		public static float Clamp01(float v) { return v < 0 ? 0 : v > 1 ? 1 : v; }
 	}
 
-	// Seeded (default seed 0, settable with InitState) so that runs repeat.
+	// Seeded from the clock each run, as Unity's; InitState makes a run repeat.
 	public static class Random
 	{
-		static System.Random rng = new System.Random((int)DateTime.Now.Ticks);	// seeded anew each run, as Unity does; InitState makes a run repeatable
+		static System.Random rng = new System.Random((int)DateTime.Now.Ticks);
 		public static void InitState(int seed) { rng = new System.Random(seed); }
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 		public static float Range(float min, float max) { return min + (max - min) * value; }
