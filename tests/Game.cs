@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -30,6 +31,12 @@ static class Game
 	{
 		GameObject g = Engine.Find(path);
 		return (object)g != null && g.activeInHierarchy;
+	}
+
+	// the lines of `show PATH` that hold part, but for tiles' backs
+	public static string[] Lines(string path, string part)
+	{
+		return Player.Run("show " + path).Split('\n').Where(l => l.Contains(part) && !l.Contains("/back: ")).Select(l => l.TrimEnd('\r')).ToArray();
 	}
 
 	// what `show PATH` prints for the object itself

@@ -67,7 +67,7 @@ public class LobbyTests
 		Assert.False(Game.Active("Lobby"));   // back at the table
 		Assert.Null(MultiplayerNetwork.instance.unfinished);
 		Assert.Same(room, MultiplayerNetwork.instance.current);
-		Assert.True(Game.Run("show Table/Hand0").Split('\n').Count(l => l.Contains("/stand") && !l.Contains("/back: ")) >= 16);
+		Assert.True(Game.Lines("Table/Hand0", "/stand").Length >= 16);
 		Assert.Empty(Engine.errors);
 	}
 
@@ -79,7 +79,7 @@ public class LobbyTests
 		Assert.Equal(30250, MjSave.instance.coin);
 		Assert.Equal("x250", Game.Show("Checkin/Days/day[0]/Qty"));
 		Assert.Equal("gold1", Game.Show("Checkin/Days/day[0]/Item"));
-		Assert.Equal(28, Game.Run("show Checkin/Days").Split('\n').Count(l => l.Contains("/Item: ")));
+		Assert.Equal(28, Game.Lines("Checkin/Days", "/Item: ").Length);
 
 		int sounds = MasterAudio.played.Count;
 		Game.Run("tap Checkin/Days/day[1]\nwait 1\ntap Checkin/Days/day[0]\nwait 1");   // another day, today again

@@ -16,12 +16,6 @@ public class OnlineTests
 		return done();
 	}
 
-	// the lines of `show PATH` that hold part, but for tiles' backs
-	static string[] Lines(string path, string part)
-	{
-		return Game.Run("show " + path).Split('\n').Where(l => l.Contains(part) && !l.Contains("/back: ")).Select(l => l.TrimEnd('\r')).ToArray();
-	}
-
 	static MjHand Me { get { return MjGameControl.instance.players[0]; } }
 
 	// opens a room list ("Rooms" or "CheatRooms") and taps its k-th room
@@ -40,7 +34,7 @@ public class OnlineTests
 			new[] { "Type", "Games", "Time", "Need", "Plus" }.Select(n => Game.Show("Rooms/List/Room(Clone)[0]/" + n)));
 		Assert.Equal("private", Game.Show("Rooms/List/Room(Clone)[2]/Type"));
 		Assert.Null(Game.Show("Rooms/List/Room(Clone)[1]/Plus"));
-		Assert.Equal(5, Lines("Rooms/List", "/Need:").Length);   // the cheat rooms are not listed
+		Assert.Equal(5, Game.Lines("Rooms/List", "/Need:").Length);   // the cheat rooms are not listed
 
 		Game.Run("tap Rooms/List/Room(Clone)[1]/Players");
 		Assert.Equal("MeiLing", Game.Show("Rooms/Players/Host"));
@@ -51,7 +45,7 @@ public class OnlineTests
 		Assert.Equal(101, MultiplayerNetwork.instance.current.id);
 		Assert.Equal(Game.playerName, Game.Show("Table/Tag0/Name"));
 		Assert.Equal("AhLong", Game.Show("Table/Tag1/Name"));   // the one already waiting
-		Assert.True(Until(() => Lines("Table/Hand0", "/stand").Length >= 16, 20));
+		Assert.True(Until(() => Game.Lines("Table/Hand0", "/stand").Length >= 16, 20));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -71,7 +65,7 @@ public class OnlineTests
 		Assert.False(Game.Active("Loading/Spinner"));   // the request is answered
 		Assert.Null(MultiplayerNetwork.instance.current);
 		Game.Run("tap Lobby/Buttons/Friends\nwait 1");
-		Assert.Single(Lines("Friends/List", "Name: Rizal"));   // 209, asked
+		Assert.Single(Game.Lines("Friends/List", "Name: Rizal"));   // 209, asked
 
 		Game.Run("tap Friends/Close\ntap Lobby/Buttons/CheatRooms\nwait 1\ntap CheatRooms/List/Room(Clone)[1]\nwait 1");   // private, hosted by friend 205
 		Assert.Equal(107, MultiplayerNetwork.instance.current.id);
@@ -84,7 +78,7 @@ public class OnlineTests
 	{
 		Game.Start();
 		Game.Run("tap Checkin/Close\ntap Lobby/Buttons/CheatRooms\nwait 1");
-		Assert.Equal(3, Lines("CheatRooms/List", "/Need:").Length);   // the normal rooms are not listed
+		Assert.Equal(3, Game.Lines("CheatRooms/List", "/Need:").Length);   // the normal rooms are not listed
 		Assert.Equal("fullRoom", Game.Show("CheatRooms/List/Room(Clone)[2]/Need"));
 		Assert.Contains("disabled", Game.Run("tap CheatRooms/List/Room(Clone)[2]"));
 		Game.Run("tap CheatRooms/List/Room(Clone)[0]");
@@ -113,7 +107,7 @@ public class OnlineTests
 		Assert.True(Game.Active("Table/Leave"));
 
 		Assert.True(Until(() => Game.Show("Table/Tag3/Name") != null, 20));   // three bots came
-		Assert.True(Until(() => Lines("Table/Hand0", "/stand").Length >= 16, 30));
+		Assert.True(Until(() => Game.Lines("Table/Hand0", "/stand").Length >= 16, 30));
 		Assert.False(Game.Active("Table/WaitPlayers"));
 		Assert.Empty(Engine.errors);
 	}
@@ -136,12 +130,12 @@ public class OnlineTests
 	{
 		Join("Rooms", 0);
 		Assert.True(Until(() => Me.discardTurn, 60));
-		string tile = Lines("Table/Hand0", "/stand")[0];
+		string tile = Game.Lines("Table/Hand0", "/stand")[0];
 		string face = tile.Substring(tile.IndexOf(": ") + 2);
-		int before = Lines("Table/Discard", ": " + face).Length;
+		int before = Game.Lines("Table/Discard", ": " + face).Length;
 		Game.Run("tap " + tile.Substring(0, tile.IndexOf(": ")) + "\nwait 1.5");
 		Assert.False(Me.discardTurn);
-		Assert.Equal(before + 1, Lines("Table/Discard", ": " + face).Length);
+		Assert.Equal(before + 1, Game.Lines("Table/Discard", ": " + face).Length);
 
 		Game.Run("tap Table/HUD/Auto");
 		Assert.True(Game.Active("Table/AutoOff"));
@@ -152,7 +146,7 @@ public class OnlineTests
 
 		Game.Run("tap Scoring/Next\nwait 3");
 		Assert.False(Game.Active("Scoring"));
-		Assert.True(Until(() => Lines("Table/Hand0", "/stand").Length >= 16, 20));
+		Assert.True(Until(() => Game.Lines("Table/Hand0", "/stand").Length >= 16, 20));
 		Game.Run("tap Table/AutoOff");
 		Assert.True(Game.Active("Table/AutoOn"));
 		Assert.Empty(Engine.errors);
@@ -163,10 +157,10 @@ public class OnlineTests
 	{
 		Join("Rooms", 0);
 		Assert.True(Until(() => Me.discardTurn, 60));
-		int before = Lines("Table/Discard", "faceup").Length;
+		int before = Game.Lines("Table/Discard", "faceup").Length;
 		Assert.True(Until(() => !Me.discardTurn, 10));   // 8 s to play
 		Game.Run("wait 1.5");
-		Assert.Equal(before + 1, Lines("Table/Discard", "faceup").Length);
+		Assert.Equal(before + 1, Game.Lines("Table/Discard", "faceup").Length);
 		Assert.Empty(Engine.errors);
 	}
 
@@ -197,7 +191,7 @@ public class OnlineTests
 
 	static string[] Faces()
 	{
-		return Lines("Table/Hand0", "/stand").Select(l => l.Substring(l.IndexOf(": ") + 2)).OrderBy(f => f).ToArray();
+		return Game.Lines("Table/Hand0", "/stand").Select(l => l.Substring(l.IndexOf(": ") + 2)).OrderBy(f => f).ToArray();
 	}
 
 	[Fact]
@@ -212,11 +206,11 @@ public class OnlineTests
 		Assert.Contains("disabled: Table/Cheat/Use", Game.Run("tap Table/Cheat/Use\nwait 1"));
 		Assert.True(Game.Active("Table/Cheat"));
 
-		Assert.Empty(Lines("Table/Hand1", "standL"));
+		Assert.Empty(Game.Lines("Table/Hand1", "standL"));
 		Game.Run("tap Table/Cheat/SPY001\ntap Table/Cheat/Use\nwait 1");
 		Assert.Equal(2, GameServer.ItemList["SPY001"].AsInt);
 		Assert.False(Game.Active("Table/Cheat"));
-		Assert.InRange(Lines("Table/Hand1", "standL").Length, 1, 8);   // up to 8 of each opponent's tiles
+		Assert.InRange(Game.Lines("Table/Hand1", "standL").Length, 1, 8);   // up to 8 of each opponent's tiles
 		Assert.Empty(Engine.errors);
 	}
 
@@ -239,7 +233,7 @@ public class OnlineTests
 	{
 		Join("CheatRooms", 0);
 		Assert.True(Until(() => Me.started && Game.Active("Table/GodMode"), 30));   // dealt, flowers replaced
-		string[] hand = Lines("Table/Hand0", "/stand");
+		string[] hand = Game.Lines("Table/Hand0", "/stand");
 		Game.Run("tap Table/Hand0/stand[0]\ntap Table/Hand0/stand[1]");
 		Assert.Equal("2", Game.Show("Table/GodMode/Cost"));
 		Game.Run("tap Table/GodMode/Change");
@@ -247,7 +241,7 @@ public class OnlineTests
 		Game.Run("tap Confirm/OK\nwait 1");
 		Assert.Equal(48, (int)MjSave.instance.gem);
 		Assert.Equal("48", Game.Show("Table/Gem"));
-		Assert.NotEqual(hand.Take(2), Lines("Table/Hand0", "/stand").Take(2));
+		Assert.NotEqual(hand.Take(2), Game.Lines("Table/Hand0", "/stand").Take(2));
 
 		Game.Run("tap Table/Hand0/stand[3]");
 		Assert.Equal("2", Game.Show("Table/GodMode/Cost"));   // the second round costs double
@@ -260,17 +254,17 @@ public class OnlineTests
 	public void ADisconnectOffersTheGameBackAndRebuildsTheTable()
 	{
 		Join("Rooms", 0);
-		Assert.True(Until(() => Lines("Table/Discard", "faceup").Length >= 2, 60));
+		Assert.True(Until(() => Game.Lines("Table/Discard", "faceup").Length >= 2, 60));
 		Game.Run("focus off\nwait 60\nfocus on");   // longer than the server's timeout
 		Assert.True(Game.Active("Lobby"));
 		Assert.Equal("confirmResumeGame", Game.Show("Confirm/Text"));
-		Assert.Empty(Lines("Table/Discard", "faceup"));
+		Assert.Empty(Game.Lines("Table/Discard", "faceup"));
 		Assert.NotNull(MultiplayerNetwork.instance.unfinished);   // the server keeps the hand
 
 		Game.Run("tap Confirm/OK\nwait 3");
 		Assert.False(Game.Active("Lobby"));
-		Assert.True(Lines("Table/Discard", "faceup").Length >= 2);
-		Assert.True(Lines("Table/Hand0", "/stand").Length >= 16);
+		Assert.True(Game.Lines("Table/Discard", "faceup").Length >= 2);
+		Assert.True(Game.Lines("Table/Hand0", "/stand").Length >= 16);
 		Assert.True(Until(() => Me.discardTurn || Game.Active("Scoring"), 60));   // the hand goes on
 		Assert.Empty(Engine.errors);
 	}
@@ -279,13 +273,13 @@ public class OnlineTests
 	public void AShortPauseReplaysWhatHappenedMeanwhile()
 	{
 		Join("Rooms", 0);
-		Assert.True(Until(() => Lines("Table/Discard", "faceup").Length >= 2, 60));
-		int before = Lines("Table/Discard", "faceup").Length;
+		Assert.True(Until(() => Game.Lines("Table/Discard", "faceup").Length >= 2, 60));
+		int before = Game.Lines("Table/Discard", "faceup").Length;
 		Game.Run("focus off\nwait 20");
-		int away = Lines("Table/Discard", "faceup").Length;
+		int away = Game.Lines("Table/Discard", "faceup").Length;
 		Game.Run("focus on\nwait 3");
 		Assert.Equal(before, away);   // the app was paused
-		Assert.True(Lines("Table/Discard", "faceup").Length > before);
+		Assert.True(Game.Lines("Table/Discard", "faceup").Length > before);
 		Assert.False(Game.Active("Confirm"));
 		Assert.Empty(Engine.errors);
 	}
@@ -294,12 +288,12 @@ public class OnlineTests
 	public void ADeclinedGameIsOfferedAgainAtTheNextLogin()
 	{
 		Join("Rooms", 0);
-		Assert.True(Until(() => Lines("Table/Discard", "faceup").Length >= 2, 60));
+		Assert.True(Until(() => Game.Lines("Table/Discard", "faceup").Length >= 2, 60));
 		Game.Run("focus off\nwait 60\nfocus on\ntap Confirm/Cancel\nwait 1");
 		Assert.True(Game.Active("Lobby"));
 		Game.Run("tap Lobby/Buttons/Logout\ntap Confirm/OK\nwait 5");
 		Assert.False(Game.Active("Lobby"));
-		Assert.True(Lines("Table/Discard", "faceup").Length >= 2);
+		Assert.True(Game.Lines("Table/Discard", "faceup").Length >= 2);
 		Assert.Null(MultiplayerNetwork.instance.unfinished);
 		Assert.Empty(Engine.errors);
 	}
