@@ -110,6 +110,7 @@ public static class LobbyScene
 		row.rewardSprite = Cell(row.transform, "Reward");
 		row.desLabel = Label(row.transform, "Text");
 		row.collectButton = Sprite(row.transform, "Collect", "ui_000c01");
+		row.collectButton.gameObject.AddComponent<BoxCollider>();
 		Wire(row.collectButton.gameObject, row, "Collect");
 		row.collectLabel = Label(row.collectButton.transform, "Label");
 		dp.button = row;

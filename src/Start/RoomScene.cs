@@ -28,7 +28,7 @@ public static class RoomScene
 		GameObject item = Node(list.transform, "Room", false);
 		MjRoomItem ri = item.AddComponent<MjRoomItem>();
 		item.AddComponent<UISprite>().spriteName = "RoomItem";
-		item.AddComponent<Collider>();
+		item.AddComponent<BoxCollider>();
 		ri.availLable = Label(item.transform, "Type");
 		ri.roundLabel = Label(item.transform, "Games");
 		ri.timeLabel = Label(item.transform, "Time");
@@ -56,7 +56,7 @@ public static class RoomScene
 		GameObject item = Node(list.transform, "Room", false);
 		CheatRoomItem ri = item.AddComponent<CheatRoomItem>();
 		item.AddComponent<UISprite>().spriteName = "RoomItem";
-		item.AddComponent<Collider>();
+		item.AddComponent<BoxCollider>();
 		ri.availLable = Label(item.transform, "Type");
 		ri.roundLabel = Label(item.transform, "Games");
 		ri.timeLabel = Label(item.transform, "Time");

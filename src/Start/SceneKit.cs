@@ -71,7 +71,7 @@ public static class SceneKit
 	public static GameObject Button(Transform parent, string name)
 	{
 		UISprite sprite = Sprite(parent, name);
-		sprite.collider.enabled = true;
+		sprite.gameObject.AddComponent<BoxCollider>();
 		return sprite.gameObject;
 	}
 
@@ -102,14 +102,16 @@ public static class SceneKit
 
 	public static UIButton Wire(GameObject go, MonoBehaviour target, string method)
 	{
-		UIButton button = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
+		UIButton button = go.GetComponent<UIButton>();
+		if (button == null) button = go.AddComponent<UIButton>();
 		button.onClick.Add(new EventDelegate(target, method));
 		return button;
 	}
 
 	public static UIButton Wire(GameObject go, EventDelegate.Callback call)
 	{
-		UIButton button = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
+		UIButton button = go.GetComponent<UIButton>();
+		if (button == null) button = go.AddComponent<UIButton>();
 		button.onClick.Add(new EventDelegate(call));
 		return button;
 	}

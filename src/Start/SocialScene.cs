@@ -90,7 +90,7 @@ public static class SocialScene
 		log.textLabel = log.gameObject.AddComponent<UILabel>();
 		chat.textList = log;
 		UIInput input = Add<UIInput>(chat.transform, "Input");
-		input.collider.enabled = false;
+		input.gameObject.AddComponent<BoxCollider>().enabled = false;
 		input.onSubmit.Add(new EventDelegate(chat, "OnInputSubmit"));
 		input.onChange.Add(new EventDelegate(chat, "OnInputChange"));
 		chat.myInput = input;

@@ -69,7 +69,7 @@ public static class TableScene
 			set.sprite[1] = Add<SpriteRenderer>(go.transform, "back");
 			set.sprite[1].sprite = backs[k][0];
 			if (side) set.sprite[2] = Add<SpriteRenderer>(go.transform, "side");
-			go.AddComponent<Collider>();
+			go.AddComponent<BoxCollider>();
 			Resources.Register("Tile/" + key, go);
 		}
 		foreach (string key in gfxKeys)

@@ -1,4 +1,4 @@
-// Unity engine stand-in: Component, Behaviour, Collider, Renderer, SpriteRenderer.
+// Unity engine stand-in: Component, Behaviour, Collider, BoxCollider, Renderer, SpriteRenderer.
 
 namespace UnityEngine
 {
@@ -13,8 +13,8 @@ namespace UnityEngine
 			get { return (object)go != null ? go.name : base.name; }
 			set { if ((object)go != null) go.name = value; else base.name = value; }
 		}
-		// Unity 4 shortcut: the object's Collider (one is added when it has none).
-		public Collider collider { get { return GetComponent<Collider>() ?? go.AddComponent<Collider>(); } }
+		// Unity 4 shortcut: the object's Collider, null when it has none.
+		public Collider collider { get { return GetComponent<Collider>(); } }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
@@ -37,9 +37,13 @@ namespace UnityEngine
 		}
 	}
 
-	public class Collider : Component
+	public abstract class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
+	}
+
+	public class BoxCollider : Collider
+	{
 	}
 
 	public class Renderer : Component
