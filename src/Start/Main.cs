@@ -34,6 +34,11 @@ class Program
 	static void Main(string[] args)
 	{
 		MjStart.Load(args.Length > 0 ? args[0] : "Player");
+		if (!MjLogin.loggedIn)
+		{
+			Environment.ExitCode = 1;	// the login failed (its error is printed): there is no lobby to play
+			return;
+		}
 		Player.Run(Console.In, Console.Out);
 	}
 }
