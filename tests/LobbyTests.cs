@@ -134,6 +134,11 @@ public class LobbyTests
 		Game.Run("tap Daily/Close\ntap Lobby/Buttons/Daily\ntap Daily/List/Mission(Clone)[3]/Collect\nwait 1");
 		Assert.Equal("collected", Game.Show("Daily/List/Mission(Clone)[3]/Collect/Label"));
 		Assert.Equal(30550, GameServer.account.coin);
+
+		Game.Run("tap Daily/Close");
+		GameServer.Daily = GameServer.Daily.Take(2).ToArray();   // the server's list is shorter now
+		Game.Run("tap Lobby/Buttons/Daily");
+		Assert.True(Game.Active("Daily/List/Mission(Clone)[0]") && !Game.Active("Daily/List/Mission(Clone)[1]"));
 		Assert.Empty(Engine.errors);
 	}
 

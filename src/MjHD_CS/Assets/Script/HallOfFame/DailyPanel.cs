@@ -24,12 +24,14 @@ public class DailyPanel : MBehaviour
 		buttonCount = Trophy.Length;
 
 		if(buttons == null)
-			buttons = new DailyButt[buttonCount];
+			buttons = new DailyButt[Math.Max(buttonCount, 1)];
 		else if(buttons.Length < buttonCount)
 			System.Array.Resize<DailyButt>(ref buttons, buttonCount);
 
 		buttons[0] = button;
-		buttons[0].Setup(0);
+		button.gameObject.SetActive(buttonCount > 0);
+		if(buttonCount > 0)
+			buttons[0].Setup(0);
 
 		for(int i = 1; i < buttons.Length; i++)
 		{
@@ -40,7 +42,10 @@ public class DailyPanel : MBehaviour
 				buttons[i].transform.localScale = button.transform.localScale;
 				buttons[i].transform.localPosition = button.transform.localPosition + Vector3.up * rowHeight * -i;
 			}
-			buttons[i].Setup(start+i);
+			// rows past a shorter list are hidden
+			buttons[i].gameObject.SetActive(i < buttonCount);
+			if(i < buttonCount)
+				buttons[i].Setup(start+i);
 		}
 	}
 	
