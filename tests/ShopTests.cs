@@ -157,6 +157,11 @@ public class ShopTests
 		Assert.All(ObjectPool.instance.GetList("standL"), t => Assert.Equal("standLR02", ((SpriteSet)t).sprite[1].sprite.name));
 		Assert.Equal("PICITP02", MjSave.instance.tileback);
 		Assert.Equal("PICITP02", PlayerPrefs.GetString("tileback"));
+
+		Game.Run("tap TileBacks/Close");
+		GameServer.account.items["PICITP02"] = GameServer.ItemList["PICITP02"].AsInt = 0;   // no longer owned
+		Game.Run("tap Lobby/Buttons/Mall\ntap Mall/Tabs/TileBacks\nwait 1");
+		Assert.True(!Game.Active("TileBacks/List/Item(Clone)") && Game.Active("TileBacks/List/Item/Selected"));
 		Assert.Empty(Engine.errors);
 	}
 

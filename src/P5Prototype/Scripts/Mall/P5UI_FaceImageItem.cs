@@ -67,6 +67,10 @@ public class P5UI_FaceImageItem : MonoBehaviour
             m_FullItems[i].Setup("PICITC00", p_cellList[i], false);
         }
 
+        // 不再擁有的隱藏
+        for (int i = p_FullIndex; i < m_ItemList.Length; i++)
+            m_ItemList[i].gameObject.SetActive(false);
+
         m_ItemList = m_FullItems;
 
         for (int i = 0; i < m_ItemList.Length; i++)
@@ -75,6 +79,8 @@ public class P5UI_FaceImageItem : MonoBehaviour
             UIEventListener.Get(m_ItemList[i].gameObject).onClick = OnItemClick;
         }
 
+        if (m_NowSelectIndex >= m_ItemList.Length)
+            m_NowSelectIndex = 0;
         StartCoroutine(SetItemCetner(0.3f, m_ItemList[m_NowSelectIndex].transform));
     }
 

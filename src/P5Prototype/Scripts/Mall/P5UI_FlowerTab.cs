@@ -55,6 +55,10 @@ public class P5UI_FlowerTab : MonoBehaviour
             m_FullItems[i].Setup("PICITP00", p_cellList[i], false);
         }
 
+        // 不再擁有的隱藏
+        for (int i = p_FullIndex; i < m_ItemList.Length; i++)
+            m_ItemList[i].gameObject.SetActive(false);
+
         m_ItemList = m_FullItems;
 
         for (int i = 0; i < m_ItemList.Length; i++)
@@ -63,6 +67,8 @@ public class P5UI_FlowerTab : MonoBehaviour
             UIEventListener.Get(m_ItemList[i].gameObject).onClick = OnItemClick;
         }
 
+        if (m_NowSelectIndex >= m_ItemList.Length)
+            m_NowSelectIndex = 0;
         StartCoroutine(SetItemCetner(0.3f, m_ItemList[m_NowSelectIndex].transform));
     }
 
