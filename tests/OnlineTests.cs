@@ -100,6 +100,10 @@ public class OnlineTests
 		Assert.Equal("300000", Game.Show("CreateRoom/Need/Coins300000"));
 
 		Game.Run("tap CreateRoom/Confirm\nwait 0.5");
+		Assert.Null(MultiplayerNetwork.instance.current);   // a stake the wallet cannot pay starts nothing
+		Assert.True(Game.Active("CreateRoom/Shop"));
+
+		Game.Run("tap CreateRoom/Stake1\ntap CreateRoom/Confirm\nwait 0.5");
 		GameRoom room = MultiplayerNetwork.instance.current;
 		Assert.Equal(new[] { 12, 3, 0 }, new[] { room.roomType, room.timeLimit, room.mode });
 		Assert.Equal(int.Parse(GameServer.playerInfo.pid.Replace(".", "")), room.host);

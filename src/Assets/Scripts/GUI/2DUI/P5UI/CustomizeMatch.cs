@@ -165,6 +165,11 @@ public class CustomizeMatch : MBehaviour
 	}
 
     public void Confirm() {
+        // 付不起選的台底時只顯示去商店
+        gotoshop.SetActive(false);
+        SetTaiDei(m_setTaiDei);
+        if (gotoshop.activeSelf)
+            return;
         SetActive(false);
 
         MjGameControl.PrepareMultiplayer(GameMode.CustomMatch);
