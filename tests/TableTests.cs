@@ -218,14 +218,15 @@ public class TableTests
 
 	// --- MjScoring.Setup: the coin change of each seat, in the wallet and on the name tags (tags start at the winner) ---
 
-	static string[] Score(int winner, int loser, int east, int chain, int points)
+	static string[] Score(int winner, int loser, int east, int chain, int points, bool plus = false)
 	{
 		MainHall.activeStage = 8;	// tai 300, base 900
 		MainHall.extraStage = -1;
+		MainHall.MjPlus = plus;
 		MjGameControl.coinUp = null;
 		MjGameControl.east = east;
 		MjGameControl.chain = chain;
-		Table.scoring.Setup(winner, loser, east, chain, new int[] { points, 0, 0, 0, 0, 0 });
+		Table.scoring.Setup(winner, loser, east, chain, plus ? new int[] { points, 0, 0, 0, 0, 0, 0, 0 } : new int[] { points, 0, 0, 0, 0, 0 });
 		Game.Run("wait 10");
 		return Enumerable.Range(0, 4).Select(i => Game.Show("Scoring/Tag" + i + "/Coins")).ToArray();
 	}
@@ -250,6 +251,18 @@ public class TableTests
 		Assert.Equal(NewCoins - 1200, MjSave.instance.coin);
 		Assert.Equal(NewCoins - 1200, GameServer.account.coin);
 		Assert.Equal(0, GameServer.account.win);
+		Assert.Equal(0, (int)MjSave.instance.win);
+	}
+
+	[Fact]
+	public void ScoringPlusAllPongsWithoutFiveTripletsPaysNothingForIt()
+	{
+		Game.Start();
+		string[] tags = Score(0, 1, 2, 0, 1 << 14, true);	// 碰碰胡 flagged, but the winner's hand holds no triplet
+		Assert.Equal("屁胡", Game.Show("Scoring/Items"));
+		Assert.Equal(new[] { "+900", "-900", "0", "0" }, tags);
+		Assert.Equal(NewCoins + 900, MjSave.instance.coin);
+		Assert.Equal(NewCoins + 900, GameServer.account.coin);
 	}
 
 	[Fact]

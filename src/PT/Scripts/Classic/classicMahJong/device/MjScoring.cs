@@ -208,6 +208,56 @@ public class MjScoring : MBehaviour
 		coinChange = 0.0;
 		if (winner >= 0)
 		{
+			// 五暗刻 and 碰碰胡 need five triplets: they are dropped before the points and coins are counted and reported
+			if (MainHall.MjPlus && win.Length > 7)
+			{
+				MjTile[] testTiles = MjGameControl.instance.players[MjGameControl.instance.winPlayerSeat].Hand;
+				int pongCount = 0;
+				int pongBaseCount = 0;
+				int[] pongCounted = new int[7];
+				for (int tileIndex = 0; tileIndex < MjHand.playerTiles.Length; tileIndex++)
+				{
+					int face = testTiles[tileIndex].face;
+					pongBaseCount = 1;
+					for (int otherIndex = tileIndex + 1; otherIndex < MjHand.playerTiles.Length; otherIndex++)
+					{
+						int face2 = testTiles[otherIndex].face;
+						if (face != face2)
+						{
+							continue;
+						}
+						pongBaseCount++;
+						if (pongBaseCount == 3)
+						{
+							bool recorded = false;
+							for (int countedIndex = 0; countedIndex < pongCount; countedIndex++)
+							{
+								if (pongCounted[countedIndex] == face)
+								{
+									recorded = true;
+								}
+							}
+							if (!recorded)
+							{
+								pongCounted[pongCount] = face;
+								pongCount++;
+							}
+							break;
+						}
+					}
+				}
+				if (pongCount < 5)
+				{
+					if (GoUtil.HasBit(win[0], 8))
+					{
+						win[0] = GoUtil.DeleteBit(win[0], 8);
+					}
+					if (GoUtil.HasBit(win[0], 14))
+					{
+						win[0] = GoUtil.DeleteBit(win[0], 14);
+					}
+				}
+			}
 			for (int j = 0; j < win.Length; j++)
 			{
 				result["win" + j].AsInt = win[j];
@@ -399,7 +449,8 @@ public class MjScoring : MBehaviour
 		}
 		GameServer.playerStats["topPoint"].AsInt = (int)MjSave.instance.topPoint;
 		MjSave save = MjSave.instance;
-		save.win = (GameSecurity.safeInt)((int)save.win + 1);
+		if (winner == 0)
+			save.win = (GameSecurity.safeInt)((int)save.win + 1);
 		GameServer.playerStats["win"].AsInt = (int)MjSave.instance.win;
 		int playCount = 1;
 		if (PlayerPrefs.HasKey("playCount"))
@@ -577,52 +628,6 @@ public class MjScoring : MBehaviour
 					AppendPlusPoint("暗槓", StringFunction.toFullWidthString(2 * win[7]) + "台", win[7] * 2);
 					strList.Add("kong2" + MjGameControl.soundID[MjGameControl.instance.nameTags[0].faceImageIndex]);
 					yield return new WaitForSeconds(0.5f);
-				}
-				MjTile[] testTiles = MjGameControl.instance.players[MjGameControl.instance.winPlayerSeat].Hand;
-				int pongCount = 0;
-				int pongBaseCount = 0;
-				int[] pongCounted = new int[7];
-				for (int tileIndex = 0; tileIndex < MjHand.playerTiles.Length; tileIndex++)
-				{
-					int face = testTiles[tileIndex].face;
-					pongBaseCount = 1;
-					for (int otherIndex = tileIndex + 1; otherIndex < MjHand.playerTiles.Length; otherIndex++)
-					{
-						int face2 = testTiles[otherIndex].face;
-						if (face != face2)
-						{
-							continue;
-						}
-						pongBaseCount++;
-						if (pongBaseCount == 3)
-						{
-							bool recorded = false;
-							for (int countedIndex = 0; countedIndex < pongCount; countedIndex++)
-							{
-								if (pongCounted[countedIndex] == face)
-								{
-									recorded = true;
-								}
-							}
-							if (!recorded)
-							{
-								pongCounted[pongCount] = face;
-								pongCount++;
-							}
-							break;
-						}
-					}
-				}
-				if (pongCount < 5)
-				{
-					if (GoUtil.HasBit(win[0], 8))
-					{
-						win[0] = GoUtil.DeleteBit(win[0], 8);
-					}
-					if (GoUtil.HasBit(win[0], 14))
-					{
-						win[0] = GoUtil.DeleteBit(win[0], 14);
-					}
 				}
 				for (int bit = 1; bit <= 29; bit++)
 				{
