@@ -423,6 +423,8 @@ public class P5UI_210_Mall : UnityEngine.MonoBehaviour {
     }
 
     private static void OnTrophyCollected(string error, string message) {
+        if (error != null)
+            return;
         TextEffect.Notice(TextLocalization.Language.text(new[] {"getItem", message}));
     }
 

@@ -192,7 +192,7 @@ public class MjScoring : MBehaviour
 		scoreList.Clear();
 		scoreLabel.text = string.Empty;
 		scoreTitle.text = string.Empty;
-		nextButton.SetActive(true);
+		nextButton.SetActive(false);
 		quitButton.SetActive(true);
 		hand.SetActive(false);
 		checkValidWinButton.SetActive(false);
@@ -538,6 +538,8 @@ public class MjScoring : MBehaviour
 
 	private void OnTrophyCollected(string error, string message)
 	{
+		if (error != null)
+			return;
 		TextEffect.Notice(TextLocalization.Language.text("getItem", message));
 	}
 
