@@ -58,7 +58,10 @@ public class TableTests
 		Assert.Equal("900", Game.Show("MainHall/Stage[0]/Base"));
 		Assert.Equal("PICCmn08i", Game.Show("MainHall/Stage[0]/Word/w2"));	// "9"
 		Assert.Equal("40,000", Game.Show("MainHall/Stage[2]/NeedCoin"));
+		foreach (Ranking r in GameServer.readLeaderboard("playerLvl"))
+			r.nick = Game.playerName;	// no other player on the board: the AI players get made-up names
 		Game.Run("tap MainHall/Stage[0]\nwait 1");
+		Assert.StartsWith("MjPlayer", MjGameControl.playerNames[1]);
 		Assert.Equal(NewCoins - Entry, MjSave.instance.coin);
 		Assert.Equal(NewCoins - Entry, GameServer.account.coin);
 		Assert.Equal(xp + 40, GameServer.account.xp);
