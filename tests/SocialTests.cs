@@ -150,6 +150,15 @@ public class SocialTests
 		Game.Run("type Guild/Mine/Chat/Input [00FF00][-]\ntype Guild/Mine/Chat/Input " + new string('x', 150));
 		Assert.Equal(2, GameServer.account.sentChats.Count);   // the colour codes alone are not sent
 		Assert.EndsWith(": " + new string('x', 140), log.text);   // cut to 140 as typed
+
+		Account me = GameServer.account;
+		GameServer.account = null;   // one refresh fails
+		Game.Run("wait 4");
+		GameServer.account = me;
+		Game.Run("wait 4");
+		int before = log.text.Split('\n').Length;
+		Game.Run("type Guild/Mine/Chat/Input again\nwait 8");
+		Assert.Equal(before + 2, log.text.Split('\n').Length);   // the refresh goes on: the bot's answer comes
 		Assert.Empty(Engine.errors);
 	}
 }

@@ -62,9 +62,9 @@ public class GuildChat : MonoBehaviour {
 					}
 				}
 			}
-			if(enabled)
-				GoUtil.Delay( RefreshChat, 3.6f, true);
-		}		
+		}
+		if(enabled)
+			GoUtil.Delay( RefreshChat, 3.6f, true);
 	}	
 	
 	void InputSetActive(bool On)
