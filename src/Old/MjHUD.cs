@@ -358,7 +358,8 @@ public class MjHUD : MBehaviour
     public void OncheckVail(string error, string message)//檢查領取第幾次  校正
     {
 
-        MjSave.OnSetCheckVail(MjSave.instance.checkVail + 1);
+        if (error == null)
+            MjSave.OnSetCheckVail(MjSave.instance.checkVail + 1);
 
     }
 

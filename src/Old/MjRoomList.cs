@@ -40,8 +40,9 @@ public class MjRoomList : MBehaviour
             return;
         }
 
-        MjRoomItem[] roomList = new MjRoomItem[json["rooms"].Count];
-        for (int i = 0; i < roomList.Length; i++)
+        // the items past a shorter list stay in it, hidden, for a later longer one
+        MjRoomItem[] roomList = new MjRoomItem[Math.Max(json["rooms"].Count, this.roomList.Length)];
+        for (int i = 0; i < json["rooms"].Count; i++)
         {
             if (i < this.roomList.Length)
             {
@@ -56,9 +57,10 @@ public class MjRoomList : MBehaviour
             }
             roomList[i].Setup((JSONClass)json["rooms"][i]);
         }
-        for (int i = roomList.Length; i < this.roomList.Length; i++)
+        for (int i = json["rooms"].Count; i < this.roomList.Length; i++)
         {
             this.roomList[i].SetActive(false);
+            roomList[i] = this.roomList[i];
         }
         this.roomList = roomList;
 

@@ -10,6 +10,7 @@ namespace UnityEngine
 		internal readonly List<Coroutine> routines = new List<Coroutine>();
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartRoutine(this, routine); }
+		public void StopCoroutine(Coroutine routine) { Engine.Finish(new List<Coroutine> { routine }); }
 		public void StopAllCoroutines() { if (routines.Count > 0) Engine.Finish(new List<Coroutine>(routines)); }
 
 		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }

@@ -394,6 +394,8 @@ public class CheatControl : SubPanelControl
 			else if (idx == 2) {
 				buttons[i].SetActive(false);
 				buttons[i].SetActive(true);
+				UILabel[] qtys = {qtyOne, qtyTwo, qtyThree, qtyFour, qtyFive};
+				qtys[i].text = (GameServer.ItemList[buttons[i].name] == null || GameServer.ItemList[buttons[i].name].AsInt <= 0) ? "0" : GameServer.ItemList[buttons[i].name].AsInt.ToString("00");
 
 				if (buttons[i].name == "SP001") {
 					buttons[i].activated.enabled = ShowDanger;

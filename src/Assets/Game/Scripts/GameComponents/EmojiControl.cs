@@ -51,6 +51,8 @@ public class EmojiControl : MBehaviour
 	public UILabel[] chatText = new UILabel[4];
 	public UISprite[] chatEmo = new UISprite[4];
 	public AnimationCurve emoScale;
+	Coroutine[] txtShowing = new Coroutine[4];	// a newer message of a seat stops the older one's fade
+	Coroutine[] emoShowing = new Coroutine[4];
 
 	void Awake()
 	{
@@ -61,11 +63,15 @@ public class EmojiControl : MBehaviour
 	{
 		if (msg[0] == 'T')
 		{
-			StartCoroutine(showTxt(player, msg));
+			if (txtShowing[player] != null)
+				StopCoroutine(txtShowing[player]);
+			txtShowing[player] = StartCoroutine(showTxt(player, msg));
 		}
 		else if (msg[0] == 'E')
 		{
-			StartCoroutine(showEmo(player, msg));
+			if (emoShowing[player] != null)
+				StopCoroutine(emoShowing[player]);
+			emoShowing[player] = StartCoroutine(showEmo(player, msg));
 		}
 	}
 	IEnumerator showTxt(int player, string msg)

@@ -35,9 +35,10 @@ public class CheatRoomList : MBehaviour
             return;
         }
 
-        CheatRoomItem[] newRoomList = new CheatRoomItem[json["rooms"].Count];
+        // the items past a shorter list stay in it, hidden, for a later longer one
+        CheatRoomItem[] newRoomList = new CheatRoomItem[System.Math.Max(json["rooms"].Count, roomList.Length)];
 
-        for (int i = 0; i < newRoomList.Length; i++)
+        for (int i = 0; i < json["rooms"].Count; i++)
         {
             if (i < roomList.Length)
             {
@@ -52,9 +53,10 @@ public class CheatRoomList : MBehaviour
             newRoomList[i].Setup((SimpleJSON.JSONClass) json["rooms"][i]);
         }
 
-        for (int j = newRoomList.Length; j < roomList.Length; j++)
+        for (int j = json["rooms"].Count; j < roomList.Length; j++)
         {
             roomList[j].SetActive(false);
+            newRoomList[j] = roomList[j];
         }
 
         roomList = newRoomList;

@@ -144,7 +144,7 @@ public class CheckinTab : MonoBehaviour
 	{
 		int start = item.IndexOf('『');
 		int end = item.IndexOf('』');
-		if(start > 0 && end > 0)
+		if(start >= 0 && end > 0)
 		{
 			return item.Substring(start+1,end-start-1);
 		}

@@ -91,7 +91,8 @@ public class FriendButt : MonoBehaviour
 		m_playerPic.mainTexture = MjFriend.DefaultPortrait;
 		if(!string.IsNullOrEmpty(iData.fbid))
 		{
-			GameServer.LoadFbProfilePic(iData.fbid, OnLoadFbPicture);
+			// a late picture is shown only while this button still holds that friend
+			GameServer.LoadFbProfilePic(iData.fbid, (error, pic) => { if (m_FbID == iData.fbid) OnLoadFbPicture(error, pic); });
 		}
 		
 		if(iType == FriendPanelType.Friend)

@@ -397,6 +397,7 @@ public class P5UI_210_Mall : UnityEngine.MonoBehaviour {
                 lastButton.data.m_ItemType == MallItemType.ExpUP) {
                 MjSave.instance.FetchItem();
                 ResetDataList();
+                m_Start = 0;
                 ResetItemList();
                 m_ScrollPanel.transform.localPosition = new UnityEngine.Vector3(-410, 0, 0);
                 m_ScrollPanel.clipOffset = new UnityEngine.Vector2(410, 0);
