@@ -109,9 +109,8 @@ public static class LobbyScene
 		DailyButt row = Add<DailyButt>(list.transform, "Mission");
 		row.rewardSprite = Cell(row.transform, "Reward");
 		row.desLabel = Label(row.transform, "Text");
-		row.collectButton = Sprite(row.transform, "Collect", "ui_000c01");
-		row.collectButton.gameObject.AddComponent<BoxCollider>();
-		Wire(row.collectButton.gameObject, row, "Collect");
+		row.collectButton = Button(row.transform, "Collect", row, "Collect").GetComponent<UISprite>();
+		row.collectButton.spriteName = "ui_000c01";
 		row.collectLabel = Label(row.collectButton.transform, "Label");
 		dp.button = row;
 		Close(panel);
