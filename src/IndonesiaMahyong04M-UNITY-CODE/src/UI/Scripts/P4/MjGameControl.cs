@@ -141,12 +141,12 @@ public class MjGameControl : MBehaviour
 	{
 		GameMode = mode;
 		MainHall.godMode = 0;
-		int num = 0;
-		while (num < 38 && (double)MjSave.instance.coin >= MjConfig.PointValue(num + 1) * 50.0)
+		int stage = 0;
+		while (stage < 38 && MjSave.instance.coin >= MjConfig.PointValue(stage + 1) * 50.0)
 		{
-			num++;
+			stage++;
 		}
-		MainHall.extraStage = num;
+		MainHall.extraStage = stage;
 		MainHall.eStageDiff = 19;
 		MainHall.xUp = string.Empty;
 		MainHall.cUp = string.Empty;
@@ -204,8 +204,8 @@ public class MjGameControl : MBehaviour
 
 	public void NextMatch()
 	{
-		int num = ((MainHall.extraStage >= 0) ? MainHall.extraStage : MainHall.activeStage);
-		if (num > 0 && (double)MjSave.instance.coin < MjConfig.PointValue(num) * 40.0)
+		int stage = ((MainHall.extraStage >= 0) ? MainHall.extraStage : MainHall.activeStage);
+		if (stage > 0 && MjSave.instance.coin < MjConfig.PointValue(stage) * 40.0)
 		{
 			TextEffect.Notice(TextLocalization.Language.text("cannotAfford", new object[0]));
 			TextEffect.Notice(TextLocalization.Language.text("cannotAfford", new object[0]));
@@ -264,8 +264,8 @@ public class MjGameControl : MBehaviour
 
 	private void NextMultiMatch(SimpleJSON.JSONClass json)
     {
-		int num = ((MainHall.extraStage >= 0) ? MainHall.extraStage : MainHall.activeStage);
-		if (num > 0 && (double)MjSave.instance.coin < MjConfig.PointValue(num) * 40.0)
+		int stage = ((MainHall.extraStage >= 0) ? MainHall.extraStage : MainHall.activeStage);
+		if (stage > 0 && MjSave.instance.coin < MjConfig.PointValue(stage) * 40.0)
 		{
 			ZalladexConnection.MultiplayerNetwork.instance.Disconnect();
 			waitAction.Shutdown();
@@ -397,26 +397,26 @@ public class MjGameControl : MBehaviour
         gameReady = false;
         actionQueue.Clear();
 
-		int rType;
+		int roomType;
 		switch (_numGame)
 		{
 			case 0:
-				rType = 11;
+				roomType = 11;
 				break;
 			case 1:
-				rType = 12;
+				roomType = 12;
 				break;
 			case 2:
-				rType = 13;
+				roomType = 13;
 				break;
 			default:
-				rType = 11;
+				roomType = 11;
 				break;
 		}
 		
 		if ((_mode & 1) == 1)
 		{
-			rType += 10;
+			roomType += 10;
 		}
 
         if ((_mode & 2) == 2)
@@ -429,24 +429,24 @@ public class MjGameControl : MBehaviour
             MainHall.MjPlus = true;
         }
 		
-		int _tl;
+		int timeLimit;
 		switch (_timeLimit)
 		{
 			case 0:
-				_tl = 8;
+				timeLimit = 8;
 				break;
 			case 1:
-				_tl = 5;
+				timeLimit = 5;
 				break;
 			case 2:
-				_tl = 3;
+				timeLimit = 3;
 				break;
 			default:
-				_tl = 5;
+				timeLimit = 5;
 				break;
 		}
 		
-		ZalladexConnection.MultiplayerNetwork.instance.CreateRoom(CustomRoomJoined, rType, _tl, _mode, _type == 1);
+		ZalladexConnection.MultiplayerNetwork.instance.CreateRoom(CustomRoomJoined, roomType, timeLimit, _mode, _type == 1);
 		ZalladexConnection.MultiplayerNetwork.RegisterEventReceiver(EventReceived);
 
 		SetActive(true);
@@ -524,14 +524,14 @@ public class MjGameControl : MBehaviour
             MasterAudio.ChangePlaylistByName(playList, true);
 
 			playerNames[0] = MjSave.instance.playerName;
-			ZallaDexLogin.Ranking[] ar = ZallaDexLogin.GameServer.readLeaderboard("playerLvl");
-			if (ar != null && System.Array.Exists(ar, r => r.nick.Split('|')[0] != MjSave.instance.playerName))
+			ZallaDexLogin.Ranking[] leaderboard = ZallaDexLogin.GameServer.readLeaderboard("playerLvl");
+			if (leaderboard != null && System.Array.Exists(leaderboard, r => r.nick.Split('|')[0] != MjSave.instance.playerName))
 			{
 				for (int i = 1; i < 4; i++)
 				{
-					string[] ns = ar[UnityEngine.Random.Range(0, ar.Length)].nick.Split('|');
-					playerNames[i] = ns[0];
-					if (ns[0] == MjSave.instance.playerName)
+					string[] nickParts = leaderboard[UnityEngine.Random.Range(0, leaderboard.Length)].nick.Split('|');
+					playerNames[i] = nickParts[0];
+					if (nickParts[0] == MjSave.instance.playerName)
 						i--;
 				}
 			}
@@ -826,12 +826,12 @@ public class MjGameControl : MBehaviour
 			
 			MainHall.MjPlus = true;
 
-			int num = 0;
-			while (num < 38 && (double)MjSave.instance.coin >= MjConfig.PointValue(num + 1) * 50.0)
+			int stage = 0;
+			while (stage < 38 && MjSave.instance.coin >= MjConfig.PointValue(stage + 1) * 50.0)
 			{
-				num++;
+				stage++;
 			}
-			MainHall.extraStage = num;
+			MainHall.extraStage = stage;
 			MainHall.eStageDiff = 19;
 			MainHall.xUp = string.Empty;
 			MainHall.cUp = string.Empty;
@@ -996,7 +996,7 @@ public class MjGameControl : MBehaviour
 				for (int j = 0; j < json["kong"][i].Count; j++)
 					_kong.Add((MjTile)json["kong"][i][j].AsInt);
 				for (int j = 0; j < json["kongShow"][i].Count; j++)
-					_kongShow.Add((bool)json["kongShow"][i][j].AsBool);
+					_kongShow.Add(json["kongShow"][i][j].AsBool);
 				_handStart = json["handStart"][i].AsInt;
 
 				players[pl(i)].SyncHand(_tiles, _flowers, _kong, _kongShow, _handStart);
@@ -1032,7 +1032,7 @@ public class MjGameControl : MBehaviour
 				for (int j = 0; j < json["kong"][i].Count; j++)
 					_kong.Add((MjTile)json["kong"][i][j].AsInt);
 				for (int j = 0; j < json["kongShow"][i].Count; j++)
-					_kongShow.Add((bool)json["kongShow"][i][j].AsBool);
+					_kongShow.Add(json["kongShow"][i][j].AsBool);
 				_handStart = json["handStart"][i].AsInt;
 
 				players[pl(i)].SyncHand(_tiles, _flowers, _kong, _kongShow, _handStart);
@@ -1053,12 +1053,12 @@ public class MjGameControl : MBehaviour
 		players[(_firstTest + 2) % 4].weldenixCheckValidWinFunction();
 		players[(_firstTest + 3) % 4].weldenixCheckValidWinFunction();
 
-		int _firstReturnTest = _firstTest;
+		int _winSeat = _firstTest;
 		if (MjHand.realWinner != -1)
 		{
-			_firstReturnTest = MjHand.realWinner;
+			_winSeat = MjHand.realWinner;
 		}
-		return _firstReturnTest;
+		return _winSeat;
 	}
 
 	private void order(SimpleJSON.JSONClass json)
@@ -1502,7 +1502,7 @@ public class MjGameControl : MBehaviour
                             _kong.Add((MjTile)actionQueue[0]["kong"][i][j].AsInt);
                             
                         for (int j=0; j<actionQueue[0]["kongShow"][i].Count; j++)
-                            _kongShow.Add((bool)actionQueue[0]["kongShow"][i][j].AsBool);
+                            _kongShow.Add(actionQueue[0]["kongShow"][i][j].AsBool);
                         _handStart = actionQueue[0]["handStart"][i].AsInt;
                         
                         players[pl(i)].SyncHand(_tiles, _flowers, _kong, _kongShow, _handStart);
@@ -1542,7 +1542,7 @@ public class MjGameControl : MBehaviour
                             _kong.Add((MjTile)actionQueue[0]["kong"][i][j].AsInt);
                             
                         for (int j=0; j<actionQueue[0]["kongShow"][i].Count; j++)
-                            _kongShow.Add((bool)actionQueue[0]["kongShow"][i][j].AsBool);
+                            _kongShow.Add(actionQueue[0]["kongShow"][i][j].AsBool);
                             
                         _handStart = actionQueue[0]["handStart"][i].AsInt;
                         
@@ -1617,7 +1617,7 @@ public class MjGameControl : MBehaviour
                             _kong.Add((MjTile)actionQueue[0]["kong"][i][j].AsInt);
                             
                         for (int j=0; j<actionQueue[0]["kongShow"][i].Count; j++)
-                            _kongShow.Add((bool)actionQueue[0]["kongShow"][i][j].AsBool);
+                            _kongShow.Add(actionQueue[0]["kongShow"][i][j].AsBool);
                         _handStart = actionQueue[0]["handStart"][i].AsInt;
                         
                         players[pl(i)].SyncHand(_tiles, _flowers, _kong, _kongShow, _handStart);
@@ -1664,7 +1664,7 @@ public class MjGameControl : MBehaviour
                             _kong.Add((MjTile)actionQueue[0]["kong"][i][j].AsInt);
                             
                         for (int j=0; j<actionQueue[0]["kongShow"][i].Count; j++)
-                            _kongShow.Add((bool)actionQueue[0]["kongShow"][i][j].AsBool);
+                            _kongShow.Add(actionQueue[0]["kongShow"][i][j].AsBool);
                             
                         _handStart = actionQueue[0]["handStart"][i].AsInt;
                         
@@ -2303,8 +2303,8 @@ public class MjGameControl : MBehaviour
 		{
             melding = true;
             CancelMeld.SetActive(true);
-            int num = GoUtil.BitCount(meldable) * 10;
-            int num2 = 0;
+            int layout = GoUtil.BitCount(meldable) * 10;
+            int slot = 0;
             for (int i = 0; i < 6; i++)
             {
                 if (GoUtil.HasBit(meldable, i))
@@ -2312,14 +2312,14 @@ public class MjGameControl : MBehaviour
                     switch (i)
                     {
                         case 0:
-                            Kong[0].SetupPong(meldButtonPosition[num + num2], MjDiscard.LastTile.sprite);
+                            Kong[0].SetupPong(meldButtonPosition[layout + slot], MjDiscard.LastTile.sprite);
                             Kong[0].action = () => { MjGameControl.instance.Meld(1); };
                             break;
                         case 1:
-                            Pong.SetupPong(meldButtonPosition[num + num2], MjDiscard.LastTile.sprite);
+                            Pong.SetupPong(meldButtonPosition[layout + slot], MjDiscard.LastTile.sprite);
                             break;
                         case 2:
-                            Chow[0].SetupChow(meldButtonPosition[num + num2], new Sprite[]
+                            Chow[0].SetupChow(meldButtonPosition[layout + slot], new Sprite[]
                             {
                                 MjDiscard.LastTile.sprite,
                                 MjDiscard.LastTile.shift(1).sprite,
@@ -2327,7 +2327,7 @@ public class MjGameControl : MBehaviour
                             });
                             break;
                         case 3:
-                            Chow[1].SetupChow(meldButtonPosition[num + num2], new Sprite[]
+                            Chow[1].SetupChow(meldButtonPosition[layout + slot], new Sprite[]
                             {
                                 MjDiscard.LastTile.shift(-1).sprite,
                                 MjDiscard.LastTile.sprite,
@@ -2335,7 +2335,7 @@ public class MjGameControl : MBehaviour
                             });
                             break;
                         case 4:
-                            Chow[2].SetupChow(meldButtonPosition[num + num2], new Sprite[]
+                            Chow[2].SetupChow(meldButtonPosition[layout + slot], new Sprite[]
                             {
                                 MjDiscard.LastTile.shift(-2).sprite,
                                 MjDiscard.LastTile.shift(-1).sprite,
@@ -2346,7 +2346,7 @@ public class MjGameControl : MBehaviour
                             WinButton.SetActive(true);
                             break;
                     }
-                    num2++;
+                    slot++;
                 }
             }
         }
@@ -2355,8 +2355,8 @@ public class MjGameControl : MBehaviour
 			CancelMeld.action = () => { MjGameControl.instance.Meld(0); };
 			melding = true;
 			CancelMeld.SetActive(true);
-			int num = GoUtil.BitCount(meldable) * 10;
-			int num2 = 0;
+			int layout = GoUtil.BitCount(meldable) * 10;
+			int slot = 0;
 			
 			for (int i = 0; i < 6; i++)
 			{
@@ -2365,26 +2365,26 @@ public class MjGameControl : MBehaviour
 					switch (i)
 					{
 						case 0:
-							Kong[0].SetupPong(meldButtonPosition[num + num2], LastTile.sprite);
+							Kong[0].SetupPong(meldButtonPosition[layout + slot], LastTile.sprite);
 							Kong[0].action = () => { MjGameControl.instance.Meld(1); };
 							break;
 						case 1:
-							Pong.SetupPong(meldButtonPosition[num + num2], LastTile.sprite);
+							Pong.SetupPong(meldButtonPosition[layout + slot], LastTile.sprite);
 							break;
 						case 2:
-							Chow[0].SetupChow(meldButtonPosition[num + num2], new Sprite[] { LastTile.sprite, LastTile.shift(1).sprite, LastTile.shift(2).sprite });
+							Chow[0].SetupChow(meldButtonPosition[layout + slot], new Sprite[] { LastTile.sprite, LastTile.shift(1).sprite, LastTile.shift(2).sprite });
 							break;
 						case 3:
-							Chow[1].SetupChow(meldButtonPosition[num + num2], new Sprite[] { LastTile.shift(-1).sprite, LastTile.sprite, LastTile.shift(1).sprite });
+							Chow[1].SetupChow(meldButtonPosition[layout + slot], new Sprite[] { LastTile.shift(-1).sprite, LastTile.sprite, LastTile.shift(1).sprite });
 							break;
 						case 4:
-							Chow[2].SetupChow(meldButtonPosition[num + num2], new Sprite[] { LastTile.shift(-2).sprite, LastTile.shift(-1).sprite, LastTile.sprite });
+							Chow[2].SetupChow(meldButtonPosition[layout + slot], new Sprite[] { LastTile.shift(-2).sprite, LastTile.shift(-1).sprite, LastTile.sprite });
 							break;
 						case 5:
 							WinButton.SetActive(true);
 							break;
 					}
-					num2++;
+					slot++;
 				}
 			}
 		}
@@ -2515,10 +2515,10 @@ public class MjGameControl : MBehaviour
 		}
 		if (GoUtil.HasBit(reachCheck, 2))
 		{
-			int num = gongFace.Count * 10;
+			int layout = gongFace.Count * 10;
 			for (int i = 0; i < gongFace.Count; i++)
 			{
-				Kong[i].SetupPong(meldButtonPosition[num + i], gongFace[i].sprite);
+				Kong[i].SetupPong(meldButtonPosition[layout + i], gongFace[i].sprite);
 			}
 			Kong[0].action = () => { MjGameControl.instance.DrawKong(0); };
 			Kong[1].action = () => { MjGameControl.instance.DrawKong(1); };
@@ -2543,12 +2543,12 @@ public class MjGameControl : MBehaviour
 		}
 		if (GoUtil.HasBit(reachCheck, 2))
 		{
-			int num = kong.Count * 10;
+			int layout = kong.Count * 10;
 			gongFace = new List<MjTile>();
 			for (int i = 0; i < kong.Count; i++)
 			{
 				gongFace.Add((MjTile)kong[i].AsInt);
-				Kong[i].SetupPong(meldButtonPosition[num + i], ((MjTile)kong[i].AsInt).sprite);
+				Kong[i].SetupPong(meldButtonPosition[layout + i], ((MjTile)kong[i].AsInt).sprite);
 			}
 			Kong[0].action = () => { MjGameControl.instance.DrawKong(0); };
 			Kong[1].action = () => { MjGameControl.instance.DrawKong(1); };
@@ -2889,13 +2889,13 @@ public class MjGameControl : MBehaviour
 		instance.shufflePool();
 		
 		List<MjTile> newTileSet = new List<MjTile>();
-		int drawTime = 0;
+		int drawIndex = 0;
 		for (int i = 0; i < tileToChange.Count; i++)
 		{
-			while (drawPool[drawTime] > 136)
-				drawTime++;
-			newTileSet.Add((MjTile)drawPool[drawTime]);
-			drawPool.RemoveAt(drawTime);
+			while (drawPool[drawIndex] > 136)
+				drawIndex++;
+			newTileSet.Add((MjTile)drawPool[drawIndex]);
+			drawPool.RemoveAt(drawIndex);
 		}
 		
 		
@@ -2983,17 +2983,17 @@ public class MjGameControl : MBehaviour
 			return (MjTile)0;
 		}
 		
-		int drawTile = 0;
+		int drawIndex = 0;
 		for (int i = drawPool.Count - 1; i >= 0; i--)
 		{
 			if (drawPool[i] >= suitRange[suit] && drawPool[i] < suitRange[suit + 1])
 			{
-				drawTile = i;
+				drawIndex = i;
 				break;
 			}
 		}
-		MjTile lastTile = (MjTile)drawPool[drawTile];
-		drawPool.RemoveAt(drawTile);
+		MjTile lastTile = (MjTile)drawPool[drawIndex];
+		drawPool.RemoveAt(drawIndex);
 
 		instance.tileLeftLabel.text = drawPool.Count.ToString();
 		instance.checkFastBGM();
@@ -3008,7 +3008,7 @@ public class MjGameControl : MBehaviour
 			return (MjTile)0;
 		}
 		
-		int drawTile = 0;
+		int drawIndex = 0;
 		MjTile lastTile;
 		for (int i = drawPool.Count - 1; i >= 0; i--)
 		{
@@ -3018,21 +3018,21 @@ public class MjGameControl : MBehaviour
 			{
 				if (lastTile.face == targets[j].face)
 				{
-					drawTile = i;
+					drawIndex = i;
 					targets.RemoveAt(j);
 					found = true;
 					break;
 				}
 			}
 			
-			if (drawTile > 0)
+			if (drawIndex > 0)
 			{
 				break;
 			}
 		}
 		
-		lastTile = (MjTile)drawPool[drawTile];
-		drawPool.RemoveAt(drawTile);
+		lastTile = (MjTile)drawPool[drawIndex];
+		drawPool.RemoveAt(drawIndex);
 
 		instance.tileLeftLabel.text = drawPool.Count.ToString();
 		instance.checkFastBGM();
