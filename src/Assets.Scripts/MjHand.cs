@@ -9,7 +9,7 @@ using ZalladexConnection;
 
 public class MjHand : MBehaviour {
 	public static float winTooMuch = 0.0f;
-	private static bool robKingWin = false;
+	private static bool robKongWin = false;
 	private MjTile[] tiles = new MjTile[17];
 	private List<MjTile> flowers = new List<MjTile>();
 	private List<MjTile> kongs = new List<MjTile>();
@@ -231,7 +231,7 @@ public class MjHand : MBehaviour {
 		started = false;
 		justDrawn = false;
 		afterKong = false;
-		robKingWin = false;
+		robKongWin = false;
 		turnOneReach = false;
 		reached = 0;
 		handStart = 0;
@@ -826,7 +826,7 @@ public class MjHand : MBehaviour {
 		if (afterMeld) {
 			if (tiles[16] == 0) {
 				yield return new WaitForSeconds (0.5f);
-				if (seat == 0 && CheatControl.cheatDraw != 0) {
+				if (seat == 0 && CheatControl.cheatDraw != CheatDraw.none) {
 					tiles[16] = MjGameControl.ReservedTile;
 				} else {
 					tiles[16] = MjGameControl.BottomTile;
@@ -850,14 +850,14 @@ public class MjHand : MBehaviour {
 					case 11: badLuck = 0.8f; break;
 					}
 				}
-				if (CheatControl.cheatDraw != 0) {
+				if (CheatControl.cheatDraw != CheatDraw.none) {
 					tiles[16] = MjGameControl.ReservedTile;
 				} else if (UnityEngine.Random.value < badLuck) {
 					tiles[16] = MjGameControl.BadTile (this);
 				} else {
 					tiles[16] = MjGameControl.TopTile;
 				}
-			} else if (seat == 0 && CheatControl.cheatDraw != 0) {
+			} else if (seat == 0 && CheatControl.cheatDraw != CheatDraw.none) {
 				tiles[16] = MjGameControl.ReservedTile;
 			} else {
 				tiles[16] = MjGameControl.TopTile;
@@ -881,7 +881,7 @@ public class MjHand : MBehaviour {
 	}
 
 	public void DrawSilent (SimpleJSON.JSONNode newTile) {
-		if (seat == 0 && CheatControl.cheatDraw != 0) {
+		if (seat == 0 && CheatControl.cheatDraw != CheatDraw.none) {
 			int _suit = ((MjTile)newTile[0].AsInt).suit;
 			switch (CheatControl.cheatDraw) {
 				case CheatDraw.character: if (_suit == 0) { CheatControl.cheatDraw = CheatDraw.none; } break;
@@ -909,7 +909,7 @@ public class MjHand : MBehaviour {
 
 	public Coroutine Draw (SimpleJSON.JSONNode newTile) { return StartCoroutine (drawSeq (newTile)); }
 	IEnumerator drawSeq (SimpleJSON.JSONNode newTile) {
-		if (seat == 0 && CheatControl.cheatDraw != 0) {
+		if (seat == 0 && CheatControl.cheatDraw != CheatDraw.none) {
 			int _suit = ((MjTile)newTile[0].AsInt).suit;
 			switch (CheatControl.cheatDraw) {
 				case CheatDraw.character: if (_suit == 0) { CheatControl.cheatDraw = CheatDraw.none; } break;
@@ -968,8 +968,8 @@ public class MjHand : MBehaviour {
 		int thrwIdx = handStart;
 		while (tiles[thrwIdx] != TileToKill && thrwIdx < 16) { thrwIdx++; }
 		aiMeldPairs = ai.GetMeldable (TileToKill);
-		List<MjTile> _evilKongList;
-		int reachCheck = ReachCheck (out _evilKongList);
+		List<MjTile> gongList;
+		int reachCheck = ReachCheck (out gongList);
 		if (GoUtil.HasBit (reachCheck, 0)) { Win (); yield break; }
 		if (aiNoReach) {
 			List<int> forbidden = new List<int>();
@@ -990,7 +990,7 @@ public class MjHand : MBehaviour {
 			Reach ();
 			yield return StartCoroutine (discardSequence (thrwIdx));
 		} else if (GoUtil.HasBit (reachCheck, 2)) {
-			yield return DrawKong (_evilKongList[0]);
+			yield return DrawKong (gongList[0]);
 		} else {
 			for (int i = 0; i < handStart; i += 3) {
 				if (tiles[i].face == tiles[i+1].face && tiles[i].face == TileToKill.face) { yield return DrawKong (TileToKill); yield break; }
@@ -1053,11 +1053,11 @@ public class MjHand : MBehaviour {
 		}
 	}
 
-	GenericTrigger GetTapTrigger (int wtf) {
+	GenericTrigger GetTapTrigger (int idx) {
         if (seat > 0) { return null; }
-		return delegate () { TapTile (wtf); };
+		return delegate () { TapTile (idx); };
 	}
-	GenericTrigger GetCheatPicker (int wtf) { return delegate () { PickTile (wtf); }; }
+	GenericTrigger GetCheatPicker (int idx) { return delegate () { PickTile (idx); }; }
 
 	private static Color yellow = new Color (1f, 0.9843f, 0.61718f);
 	private void PickTile (int idx) {
@@ -1201,14 +1201,13 @@ public class MjHand : MBehaviour {
 				}
 			}
 		} else if (!tile.isFlower) {
-			int numb = tile.face % 9 + 1;
-			string wtf = numb.ToString ();
+			string rank = (tile.face % 9 + 1).ToString ();
 			if (tile.isCharacter) {
-				soundQue.Add (wtf + "word" + MjGameControl.soundID[MjGameControl.instance.nameTags[seat].faceImageIndex]);
+				soundQue.Add (rank + "word" + MjGameControl.soundID[MjGameControl.instance.nameTags[seat].faceImageIndex]);
 			} else if (tile.isCircle) {
-				soundQue.Add (wtf + "circle" + MjGameControl.soundID[MjGameControl.instance.nameTags[seat].faceImageIndex]);
+				soundQue.Add (rank + "circle" + MjGameControl.soundID[MjGameControl.instance.nameTags[seat].faceImageIndex]);
 			} else {
-				soundQue.Add (wtf + "bamboo" + MjGameControl.soundID[MjGameControl.instance.nameTags[seat].faceImageIndex]);
+				soundQue.Add (rank + "bamboo" + MjGameControl.soundID[MjGameControl.instance.nameTags[seat].faceImageIndex]);
 			}
 		}
 		if (UnityEngine.Random.Range(1, 11) < 2) {
@@ -1247,8 +1246,7 @@ public class MjHand : MBehaviour {
 	}
 
 	private IEnumerator throwSequence (MjTile tile) {
-        float RandomHand = UnityEngine.Random.Range(0.2f, 0.5f);
-        yield return new WaitForSeconds(RandomHand);
+        yield return new WaitForSeconds(UnityEngine.Random.Range(0.2f, 0.5f));
 		MjDiscard.instance.Discard (tile);
 		int idx = handStart;
 		while (tiles[idx] != tile && idx < 16) { idx++; }
@@ -1961,7 +1959,7 @@ public class MjHand : MBehaviour {
 					yield return new WaitForSeconds (0.5f);
 					MjDiscard.instance.DiscardInvis (kongs[kongs.Count - 1]);
 					kongSprites[kongSprites.Count - 1].Release ();
-					robKingWin = true;
+					robKongWin = true;
 					MjGameControl.instance.players[robber].Win ();
 					yield break;
 				}
@@ -1972,7 +1970,7 @@ public class MjHand : MBehaviour {
 					if (MjGameControl.instance.lastMeld == 0) {
 						MjDiscard.instance.RemoveLast ();
 					} else {
-						robKingWin = true;
+						robKongWin = true;
 						kongSprites[kongSprites.Count - 1].Release ();
 						yield break;
 					}
@@ -2167,7 +2165,7 @@ public class MjHand : MBehaviour {
 		if (MjGameControl.isPoolEmpty) {
 			if (justDrawn) { rc[0] |= 2; } else { rc[0] |= 4; }
 		}
-		if (robKingWin) { rc[0] |= 4194304; }
+		if (robKongWin) { rc[0] |= 4194304; }
 		if (!GoUtil.HasBit (rc[4], 2) && !GoUtil.HasBit (rc[4], 3)) {
 			if (flowers.Contains ((MjTile)137) && flowers.Contains ((MjTile)138)
 				&& flowers.Contains ((MjTile)139) && flowers.Contains ((MjTile)140)) {
