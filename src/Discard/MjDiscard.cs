@@ -48,9 +48,9 @@ public class MjDiscard : MBehaviour
 
 	Vector3 pilePosition(int idx)
 	{
-		int x = idx / 15;
-		int y = idx % 15;
-		return new Vector3((y - 7) * 0.966f, 1.98f - x * 1.042f, 0);
+		int row = idx / 15;
+		int column = idx % 15;
+		return new Vector3((column - 7) * 0.966f, 1.98f - row * 1.042f, 0);
 	}
 
 	SpriteSet DiscardTile {

@@ -88,11 +88,11 @@ public class CountDownLabel : MBehaviour
 		{
 			callback();
 		}
-		float g = 0;
-		while (g < 0.2F)
+		float elapsed = 0;
+		while (elapsed < 0.2F)
 		{
 			yield return null;
-			g += Time.unscaledDeltaTime;
+			elapsed += Time.unscaledDeltaTime;
 		}
 		gameObject.SetActive(false);
 	}

@@ -221,8 +221,7 @@ public class MjScoring : MBehaviour
 					pongBaseCount = 1;
 					for (int otherIndex = tileIndex + 1; otherIndex < MjHand.playerTiles.Length; otherIndex++)
 					{
-						int face2 = testTiles[otherIndex].face;
-						if (face != face2)
+						if (face != testTiles[otherIndex].face)
 						{
 							continue;
 						}
@@ -443,7 +442,7 @@ public class MjScoring : MBehaviour
 		{
 			MjSave.instance.topPoint = (GameSecurity.safeInt)result["point"].AsInt;
 		}
-		if ((double)MjSave.instance.coin > (double)MjSave.instance.topCoin)
+		if (MjSave.instance.coin > MjSave.instance.topCoin)
 		{
 			MjSave.instance.topCoin = MjSave.instance.coin;
 		}
@@ -1010,7 +1009,7 @@ public class MjScoring : MBehaviour
 				}
 				checkValidWinButton.SetActive(true);
 			}
-			else if ((double)MjSave.instance.coin >= MjConfig.PointValue(stage) * 40.0 && stage > 0)
+			else if (MjSave.instance.coin >= MjConfig.PointValue(stage) * 40.0 && stage > 0)
 			{
 				if (MjGameControl.GameMode == GameMode.Normal)
 				{
