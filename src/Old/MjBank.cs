@@ -67,11 +67,11 @@ public class MjBank : MonoBehaviour
         }
     }
 
-    public void SetCoinSprite(int i_num)
+    public void SetCoinSprite(int filledCount)
     {
         for (int i = 0; i < coinSprites.Length; i++)
         {
-            if (i < i_num)
+            if (i < filledCount)
             {
                 coinSprites[i].spriteName = "PIC21104";
             }
@@ -97,7 +97,7 @@ public class MjBank : MonoBehaviour
     ItemCost Cost()
     {
         int brIdx = GetBrIDX(GameServer.BuildList[0].rank + 1);
-        return new ItemCost((InGameCurrency)((string)GameServer.BuildReq["array"][brIdx]["currency"] == "gem" ? (int)InGameCurrency.gem : (int)InGameCurrency.coin), GameServer.BuildReq["array"][brIdx]["price"].AsInt);
+        return new ItemCost((string)GameServer.BuildReq["array"][brIdx]["currency"] == "gem" ? InGameCurrency.gem : InGameCurrency.coin, GameServer.BuildReq["array"][brIdx]["price"].AsInt);
     }
 
     int productionAt(int rank)

@@ -158,8 +158,7 @@ public class MjHUD : MBehaviour
         if (error == null)
         {
             string getCoin = TextLocalization.Language.text("getCoin");
-            PlayerInfo proPlayerInfo = GameServer.playerInfo;
-            TextEffect.Notice(getCoin + proPlayerInfo.checkinRewardO);
+            TextEffect.Notice(getCoin + GameServer.playerInfo.checkinRewardO);
             MjSave.earnCurrency(InGameCurrency.coin, GameServer.playerInfo.checkinRewardO);
         }
 

@@ -50,7 +50,7 @@ public class MjRoomList : MBehaviour
             }
             else
             {
-                roomList[i] = (MjRoomItem)Instantiate(template);
+                roomList[i] = Instantiate(template);
                 roomList[i].transform.parent = this.template.transform.parent;
                 roomList[i].transform.localScale = this.template.transform.localScale;
                 roomList[i].transform.localPosition = template.transform.localPosition + Vector3.up * -120 * i;

@@ -58,7 +58,7 @@ public class CheckinTab : MonoBehaviour
 				}
 
 			}
-			else if(GameServer.CheckinList[i].rewardType == (int)RewardType.currency && GameServer.CheckinList[i].rewardEnum == 0)
+			else if(GameServer.CheckinList[i].rewardType == (int)RewardType.currency && GameServer.CheckinList[i].rewardEnum == (int)InGameCurrency.coin)
 			{
 				buttons[i].qtyLabel.text = 'x' + GameServer.CheckinList[i].amount.ToString("N0");
 			}
@@ -69,7 +69,7 @@ public class CheckinTab : MonoBehaviour
 			{
 				switch(GameServer.CheckinList[i].rewardEnum)
 				{
-				case 0:
+				case (int)InGameCurrency.coin:
 					if(GameServer.CheckinList[i].amount > 700)
 						buttons[i].itemSprite.spriteName = "gold3";
 					else if(GameServer.CheckinList[i].amount > 500)
@@ -79,7 +79,7 @@ public class CheckinTab : MonoBehaviour
 					else 
 						buttons[i].itemSprite.spriteName = "gold0";
 					break;
-				case 1:
+				case (int)InGameCurrency.credit:
 					if(GameServer.CheckinList[i].amount > 500)
 						buttons[i].itemSprite.spriteName = "GC4";
 					else if(GameServer.CheckinList[i].amount > 200)
@@ -89,7 +89,7 @@ public class CheckinTab : MonoBehaviour
 					else 
 						buttons[i].itemSprite.spriteName = "GC";
 					break;
-				case 2:
+				case (int)InGameCurrency.gem:
 					if(GameServer.CheckinList[i].amount > 100)
 						buttons[i].itemSprite.spriteName = "jewel3";
 					else if(GameServer.CheckinList[i].amount > 10)
@@ -188,7 +188,7 @@ public class CheckinTab : MonoBehaviour
 			{
 				MjSave.earnCurrency((InGameCurrency)rd.rewardEnum,rd.amount);
 
-				if(rd.rewardEnum == 0)
+				if(rd.rewardEnum == (int)InGameCurrency.coin)
 				{
 					TextEffect.Notice(TextLocalization.Language.text("earn") + ' ' + rd.amount.ToString("N0") + ' ' + TextLocalization.Language.text(currencyString[rd.rewardEnum]));
 				}

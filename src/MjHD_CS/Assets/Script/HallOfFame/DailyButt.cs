@@ -22,7 +22,7 @@ public class DailyButt : MBehaviour
 		{
 			rewardSprite.qtyLabel.text = string.Empty;
 		}
-		else if(DailyPanel.Trophy[trophyIdx].reward.rewardType == (int)RewardType.currency && DailyPanel.Trophy[trophyIdx].reward.rewardEnum == 0)
+		else if(DailyPanel.Trophy[trophyIdx].reward.rewardType == (int)RewardType.currency && DailyPanel.Trophy[trophyIdx].reward.rewardEnum == (int)InGameCurrency.coin)
 		{
 			rewardSprite.qtyLabel.text = 'x' + DailyPanel.Trophy[trophyIdx].reward.amount.ToString("N0");
 		}
@@ -82,7 +82,7 @@ public class DailyButt : MBehaviour
 			{
 				MjSave.earnCurrency((InGameCurrency)rd.rewardEnum,rd.amount);
 				
-				if(rd.rewardEnum == 0)
+				if(rd.rewardEnum == (int)InGameCurrency.coin)
 				{
 					TextEffect.Notice(TextLocalization.Language.text("earn") + ' ' + rd.amount.ToString("N0") + ' ' + TextLocalization.Language.text(CheckinTab.currencyString[rd.rewardEnum]));
 				}

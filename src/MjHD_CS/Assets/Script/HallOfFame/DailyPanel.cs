@@ -37,7 +37,7 @@ public class DailyPanel : MBehaviour
 		{
 			if(buttons[i] == null)
 			{
-				buttons[i] = Instantiate(button) as DailyButt;
+				buttons[i] = Instantiate(button);
 				buttons[i].transform.parent  = button.transform.parent;
 				buttons[i].transform.localScale = button.transform.localScale;
 				buttons[i].transform.localPosition = button.transform.localPosition + Vector3.up * rowHeight * -i;

@@ -75,7 +75,7 @@ public class FriendButt : MonoBehaviour
 			}
 			else if(timeDif.Minutes > 1)
 			{
-				int min = Convert.ToInt32(timeDif.Minutes);
+				int min = timeDif.Minutes;
 				m_cooldown.text = TextLocalization.Language.text("lastLogin")+min+TextLocalization.Language.text("minutesAgo");
 			}
 			else
@@ -203,9 +203,7 @@ public class FriendButt : MonoBehaviour
 
 	public void OnPetIconClick ()
 	{
-		string msg = string.Empty;
-		msg = TextLocalization.Language.text(m_PetType) + " (Lv" + m_PetLevel.ToString() +")\n" + TextLocalization.Language.text(m_PetType + "des");
-		UITooltip.Show(msg);
+		UITooltip.Show(TextLocalization.Language.text(m_PetType) + " (Lv" + m_PetLevel.ToString() +")\n" + TextLocalization.Language.text(m_PetType + "des"));
 	}
 
 	void OnModifyFinish(string error, string message)
