@@ -88,7 +88,7 @@ public class MainHall : MBehaviour {
 		GameServer.statsQuery(new StatsQuery(StatsAction.earn, "topCoin", 1500), GameServer.EmptyCallback);
 		GameServer.statsQuery(new StatsQuery(StatsAction.set, "topCoin", 1500), GameServer.EmptyCallback);
 
-		GameServer.addXP((int)(5*8), OnXP);
+		GameServer.addXP(5*8, OnXP);
     }
 
 	void OnXP(string error, string message){

@@ -27,7 +27,7 @@ public class P5UI_125_TitleTab : MonoBehaviour {
 		m_ItemList[0] = t_Title;
 		m_ItemList[0].Setup("TLECMN00",false);
 		for(int i = 1;i < t_Size;i++){
-			GameObject t_clone = (GameObject)GameObject.Instantiate(t_Title.gameObject);
+			GameObject t_clone = GameObject.Instantiate(t_Title.gameObject);
 			t_clone.transform.parent = m_ScrollView.transform;
 			t_clone.transform.localScale = Vector3.one;
 			t_clone.transform.localPosition = new Vector3(270 * i,0,0) + m_ItemList[0].transform.localPosition;

@@ -60,7 +60,7 @@ public class P5UI_DeskTab : MonoBehaviour
         for (int i = 1; i < p_FullIndex; i++)
         {
             GameObject tmp = m_ItemList.Length > i ? m_ItemList[i].gameObject :
-            Object.Instantiate(p_OriItem.gameObject) as GameObject;
+            Object.Instantiate(p_OriItem.gameObject);
             tmp.transform.parent = m_ScrollView.transform;
             tmp.transform.localScale = Vector3.one;
             tmp.transform.localPosition = new Vector3(270 * i, 0f, 0f) + m_ItemList[0].transform.localPosition;

@@ -58,7 +58,7 @@ public class P5UI_FaceImageItem : MonoBehaviour
         for (int i = 1; i < p_FullIndex; i++)
         {
             GameObject tmp = m_ItemList.Length > i ? m_ItemList[i].gameObject :
-            Object.Instantiate(p_OriItem.gameObject) as GameObject;
+            Object.Instantiate(p_OriItem.gameObject);
             tmp.transform.parent = m_ScrollView.transform;
             tmp.transform.localScale = Vector3.one;
             tmp.transform.localPosition = new Vector3(270 * i, 0f, 0f) + m_ItemList[0].transform.localPosition;
@@ -130,39 +130,39 @@ public class P5UI_FaceImageItem : MonoBehaviour
     void OnItemClick(GameObject i_Go)
     {
         m_ScrollCenter.CenterOn( i_Go.transform);
-        int k = 0;
-		string m = string.Empty;
+        int face = 0;
+		string sound = string.Empty;
 		for (int i = 0; i < m_ItemList.Length; i++)
         { 		
-            k = 0;
+            face = 0;
 			if(m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage01")
-			{ k = 0; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null);}
+			{ face = 0; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null);}
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage02")
-			{ k = 1; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 1; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage03")
-			{ k = 2; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 2; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage04")
-			{ k = 3; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 3; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage05")
-			{ k = 4; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 4; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage06")
-			{ k = 5; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 5; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage07")
-			{ k = 6; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 6; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage08")
-			{ k = 7; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 7; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage09")
-			{ k = 8; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 8; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage10")
-			{ k = 9; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 9; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage11")
-			{ k = 10; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 10; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage12")
-			{ k = 11; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 11; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage13")
-			{ k = 12; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 12; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 			else if (m_NowSelectIndex == i && m_ItemList[i].m_FaceImageItemIcon.spriteName == "FaceImage14")
-			{ k = 13; m = MjGameControl.soundID[k]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[k]+"11", 1f, null, 0f,null); }
+			{ face = 13; sound = MjGameControl.soundID[face]+"11"; MasterAudio.PlaySoundAndForget(MjGameControl.soundID[face]+"11", 1f, null, 0f,null); }
 		}
 	}
 

@@ -46,7 +46,7 @@ public class P5UI_FlowerTab : MonoBehaviour
         for (int i = 1; i < p_FullIndex; i++)
         {
             GameObject tmp = m_ItemList.Length > i ? m_ItemList[i].gameObject :
-            Object.Instantiate(p_OriItem.gameObject) as GameObject;
+            Object.Instantiate(p_OriItem.gameObject);
             tmp.transform.parent = m_ScrollView.transform;
             tmp.transform.localScale = Vector3.one;
             tmp.transform.localPosition = new Vector3(270 * i, 0f, 0f) + m_ItemList[0].transform.localPosition;

@@ -44,7 +44,7 @@ public class CheatRoomList : MBehaviour
             {
                 newRoomList[i] = roomList[i];
             } else {
-                newRoomList[i] = (CheatRoomItem) Instantiate(template);
+                newRoomList[i] = Instantiate(template);
 
                 newRoomList[i].transform.parent = template.transform.parent;
                 newRoomList[i].transform.localScale = template.transform.localScale;

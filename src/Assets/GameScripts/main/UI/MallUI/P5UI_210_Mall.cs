@@ -49,7 +49,7 @@ public class P5UI_210_Mall : UnityEngine.MonoBehaviour {
         m_ItemList[0] = buttonTemplate;
         // 用buttonTemplate产生剩下的器材
         for (int index = 1; index < 8; index++) {
-            m_ItemList[index] = UnityEngine.Object.Instantiate(buttonTemplate) as MallItem;
+            m_ItemList[index] = UnityEngine.Object.Instantiate(buttonTemplate);
             m_ItemList[index].transform.parent = buttonTemplate.transform.parent;
             m_ItemList[index].transform.localScale = buttonTemplate.transform.localScale;
             m_ItemList[index].transform.localPosition = buttonTemplate.transform.localPosition +

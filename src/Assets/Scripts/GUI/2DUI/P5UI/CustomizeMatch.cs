@@ -61,17 +61,17 @@ public class CustomizeMatch : MBehaviour
 		}
     }
 
-	void SetNumGame(int _type)
+	void SetNumGame(int _numGame)
 	{
-        numGame = _type;
+        numGame = _numGame;
 		for (int i = 0; i < numGameButtons.Length; i++) {
 			numGameButtons[i].SetSprite(i == numGame? ON : OFF);
 		}
     }
 
-	void SetTimeLimit(int _type)
+	void SetTimeLimit(int _timeLimit)
 	{
-        timeLimit = _type;
+        timeLimit = _timeLimit;
 		for (int i = 0; i < timeLimitButtons.Length; i++) {
 			timeLimitButtons[i].SetSprite(i == timeLimit? ON : OFF);
 		}
