@@ -207,9 +207,9 @@ public class MjGameControl : MBehaviour
 		int stage = ((MainHall.extraStage >= 0) ? MainHall.extraStage : MainHall.activeStage);
 		if (stage > 0 && MjSave.instance.coin < MjConfig.PointValue(stage) * 40.0)
 		{
-			TextEffect.Notice(TextLocalization.Language.text("cannotAfford", new object[0]));
-			TextEffect.Notice(TextLocalization.Language.text("cannotAfford", new object[0]));
-			TextEffect.Notice(TextLocalization.Language.text("cannotAfford", new object[0]));
+			TextEffect.Notice(TextLocalization.Language.text("cannotAfford"));
+			TextEffect.Notice(TextLocalization.Language.text("cannotAfford"));
+			TextEffect.Notice(TextLocalization.Language.text("cannotAfford"));
 			ZalladexConnection.MultiplayerNetwork.instance.Disconnect();
 			waitAction.Shutdown();
 			waitPlayers.Shutdown();
@@ -793,7 +793,7 @@ public class MjGameControl : MBehaviour
 			return;
 
 		ReturnToMenu();
-		ConfirmationWindow.Create(TextLocalization.Language.text("confirmResumeGame", new object[0]), new GenericCallback<bool>(OnConfirmResume));
+		ConfirmationWindow.Create(TextLocalization.Language.text("confirmResumeGame"), new GenericCallback<bool>(OnConfirmResume));
 	}
 
 	public void CheckReturnToMenu(bool confirm)
@@ -1167,7 +1167,7 @@ public class MjGameControl : MBehaviour
         changeRound = 1;
         godModePanel.SetActive(true);
         godModeStartButton.SetActive(allowSkip);
-        TextEffect.Notice(TextLocalization.Language.text("pickTiles", new object[0]));
+        TextEffect.Notice(TextLocalization.Language.text("pickTiles"));
     }
 
     public void AddChangeTile(int count)
@@ -1191,10 +1191,10 @@ public class MjGameControl : MBehaviour
         gemCost = changeCount * changeRound;
         if (MjSave.instance.gem < gemCost)
         {
-            TextEffect.Notice(TextLocalization.Language.text("cannotAffordGem", new object[0]));
+            TextEffect.Notice(TextLocalization.Language.text("cannotAffordGem"));
             return;
         }
-        ConfirmationWindow.Create(TextLocalization.Language.text("confirmSwap", new object[0]), new ItemCost(InGameCurrency.gem, (float)gemCost), new GenericCallback<bool>(OnConfirmSwap));
+        ConfirmationWindow.Create(TextLocalization.Language.text("confirmSwap"), new ItemCost(InGameCurrency.gem, (float)gemCost), new GenericCallback<bool>(OnConfirmSwap));
     }
 	
 	
@@ -3120,7 +3120,7 @@ public class MjGameControl : MBehaviour
 		yield return new WaitForSecondsRealtime(0.5f);
 		Loading.Hide();
 		bg.SetActive(false);
-		ConfirmationWindow.Create(TextLocalization.Language.text("confirmResumeGame", new object[0]), new GenericCallback<bool>(CheckReturnToMenu));
+		ConfirmationWindow.Create(TextLocalization.Language.text("confirmResumeGame"), new GenericCallback<bool>(CheckReturnToMenu));
 	}
 	
 	public GameObject restartObjOne;
