@@ -11,8 +11,8 @@ namespace SimpleJSON
 	{
 		static readonly CultureInfo inv = CultureInfo.InvariantCulture;
 
-		public virtual JSONNode this[string aKey] { get { return new JSONLazy(null, null); } set { } }
-		public virtual JSONNode this[int aIndex] { get { return new JSONLazy(null, null); } set { } }
+		public virtual JSONNode this[string aKey] { get { return new JSONLazyCreator(null, null); } set { } }
+		public virtual JSONNode this[int aIndex] { get { return new JSONLazyCreator(null, null); } set { } }
 		public virtual int Count { get { return 0; } }
 		public virtual string Value { get { return ""; } set { Assign(value, value == null ? JSONKind.Null : JSONKind.String); } }
 		public virtual void Add(string aKey, JSONNode aItem) { }
@@ -37,7 +37,7 @@ namespace SimpleJSON
 
 		public static bool operator ==(JSONNode a, object b)
 		{
-			if (b == null) return ReferenceEquals(a, null) || a is JSONLazy || (a is JSONData && ((JSONData)a).kind == JSONKind.Null);
+			if (b == null) return ReferenceEquals(a, null) || a is JSONLazyCreator || (a is JSONData && ((JSONData)a).kind == JSONKind.Null);
 			if (b is string && !ReferenceEquals(a, null) && a is JSONData) return a.Value == (string)b;
 			return ReferenceEquals(a, b);
 		}
@@ -192,12 +192,12 @@ namespace SimpleJSON
 
 		public override JSONNode this[string aKey]
 		{
-			get { JSONNode n; return aKey != null && dict.TryGetValue(aKey, out n) ? n : new JSONLazy(this, aKey); }
+			get { JSONNode n; return aKey != null && dict.TryGetValue(aKey, out n) ? n : new JSONLazyCreator(this, aKey); }
 			set { Add(aKey, value); }
 		}
 		public override JSONNode this[int aIndex]
 		{
-			get { return (aIndex >= 0 && aIndex < keys.Count) ? dict[keys[aIndex]] : new JSONLazy(null, null); }
+			get { return (aIndex >= 0 && aIndex < keys.Count) ? dict[keys[aIndex]] : new JSONLazyCreator(null, null); }
 			set { if (aIndex >= 0 && aIndex < keys.Count) dict[keys[aIndex]] = value; }
 		}
 		public override int Count { get { return keys.Count; } }
@@ -232,10 +232,10 @@ namespace SimpleJSON
 
 		public override JSONNode this[int aIndex]
 		{
-			get { return (aIndex >= 0 && aIndex < list.Count) ? list[aIndex] : new JSONLazy(this, null); }
+			get { return (aIndex >= 0 && aIndex < list.Count) ? list[aIndex] : new JSONLazyCreator(this, null); }
 			set { if (aIndex >= 0 && aIndex < list.Count) list[aIndex] = value; else Add(value); }
 		}
-		public override JSONNode this[string aKey] { get { return new JSONLazy(this, null); } set { Add(value); } }
+		public override JSONNode this[string aKey] { get { return new JSONLazyCreator(this, null); } set { Add(value); } }
 		public override int Count { get { return list.Count; } }
 		public override string Value { get { return ToString(); } set { } }
 		public override void Add(string aKey, JSONNode aItem) { list.Add(aItem ?? new JSONData((string)null)); }
@@ -253,13 +253,13 @@ namespace SimpleJSON
 	}
 
 	// what a missing key or index yields: equals null, reads as empty / 0, and adds itself to its parent when assigned
-	public class JSONLazy : JSONNode
+	public class JSONLazyCreator : JSONNode
 	{
 		JSONNode parent;
 		string key;
 		JSONNode made;
 
-		public JSONLazy(JSONNode aParent, string aKey) { parent = aParent; key = aKey; }
+		public JSONLazyCreator(JSONNode aParent, string aKey) { parent = aParent; key = aKey; }
 
 		T Make<T>(T node) where T : JSONNode
 		{
@@ -273,12 +273,12 @@ namespace SimpleJSON
 
 		public override JSONNode this[string aKey]
 		{
-			get { return !ReferenceEquals(made, null) ? made[aKey] : new JSONLazy(this, aKey); }
+			get { return !ReferenceEquals(made, null) ? made[aKey] : new JSONLazyCreator(this, aKey); }
 			set { (!ReferenceEquals(made, null) ? made : Make(new JSONClass()))[aKey] = value; }
 		}
 		public override JSONNode this[int aIndex]
 		{
-			get { return !ReferenceEquals(made, null) ? made[aIndex] : new JSONLazy(this, null); }
+			get { return !ReferenceEquals(made, null) ? made[aIndex] : new JSONLazyCreator(this, null); }
 			set { (!ReferenceEquals(made, null) ? made : Make(new JSONArray()))[aIndex] = value; }
 		}
 		public override int Count { get { return ReferenceEquals(made, null) ? 0 : made.Count; } }
