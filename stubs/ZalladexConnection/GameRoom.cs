@@ -44,7 +44,7 @@ namespace ZalladexConnection
 		RoomSeat me;
 		RoomSeat[] order;
 		int dealer, chain, round, game;
-		RoomHand[] P;
+		RoomHand[] hands;
 		List<int> wall;
 		List<int>[] feeds;
 		int[] bounty = new int[2];
@@ -128,7 +128,7 @@ namespace ZalladexConnection
 			case "next": if (wait == "next") NextHand(); break;
 			case "throw":
 				int t = f.GetInt("tile");
-				if (wait == "discard" && P[cp].tiles.Contains(t)) { Answered(); Throw(cp, t); }
+				if (wait == "discard" && hands[cp].tiles.Contains(t)) { Answered(); Throw(cp, t); }
 				break;
 			case "meld": if (wait == "meld") Claim(f.GetInt("meld")); break;
 			case "reach": if (wait == "reach") SelfAction(f.GetInt("meld"), f.GetInt("face")); break;
@@ -147,8 +147,7 @@ namespace ZalladexConnection
 			float t = 0.3f;
 			foreach (RoomSeat s in seats.Where(x => x != me).ToList())
 			{
-				RoomSeat s1 = s;
-				Timer(t, () => SendNick(s1));
+				Timer(t, () => SendNick(s));
 				t += 0.3f;
 			}
 			Step(t + 0.7f, Fill);
@@ -184,14 +183,14 @@ namespace ZalladexConnection
 		void StartHand()
 		{
 			wall = Enumerable.Range(1, 144).OrderBy(x => rng.Next()).ToList();
-			P = new RoomHand[4];
+			hands = new RoomHand[4];
 			feeds = new List<int>[4];
 			int rounds = 0;
 			for (int p = 0; p < 4; p++)
 			{
-				P[p] = new RoomHand();
+				hands[p] = new RoomHand();
 				feeds[p] = new List<int>();
-				for (int i = p == 0 ? 17 : 16; i > 0; i--) { int t = Front(); P[p].tiles.Add(t); feeds[p].Add(t); }
+				for (int i = p == 0 ? 17 : 16; i > 0; i--) { int t = Front(); hands[p].tiles.Add(t); feeds[p].Add(t); }
 			}
 			for (int p = 0; p < 4; p++) rounds = Math.Max(rounds, ReplaceFlowers(p));
 			bounty = new int[] { rng.Next(34), 0 };
@@ -214,7 +213,7 @@ namespace ZalladexConnection
 		// the deal's flowers go aside, replaced from the back of the wall, round after round as the client does
 		int ReplaceFlowers(int p)
 		{
-			RoomHand h = P[p];
+			RoomHand h = hands[p];
 			for (int rounds = 0; ; rounds++)
 			{
 				List<int> fl = h.tiles.Where(IsFlower).ToList();
@@ -225,7 +224,7 @@ namespace ZalladexConnection
 
 		void Swap(string list)
 		{
-			RoomHand h = P[cp];
+			RoomHand h = hands[cp];
 			List<int> olds = new List<int>(), news = new List<int>();
 			foreach (string s in list.Split(','))
 			{
@@ -273,7 +272,7 @@ namespace ZalladexConnection
 		// a drawn tile; flowers go aside and are replaced from the back
 		void Take(int p, int first)
 		{
-			RoomHand h = P[p];
+			RoomHand h = hands[p];
 			List<int> got = new List<int> { first };
 			while (IsFlower(got[got.Count - 1]) && wall.Count > 0) got.Add(Back());
 			int t = got[got.Count - 1];
@@ -290,14 +289,14 @@ namespace ZalladexConnection
 		object[] Sync()
 		{
 			return new object[] { "mjPlus", (mode & 2) == 2 ? 1 : 0, "bounty", bounty,
-				"hand", P.Select(h => h.Shown()), "flower", P.Select(h => h.flowers), "kong", P.Select(h => h.kongs),
-				"kongShow", P.Select(h => h.kongShow), "handStart", P.Select(h => h.melds.Count) };
+				"hand", hands.Select(h => h.Shown()), "flower", hands.Select(h => h.flowers), "kong", hands.Select(h => h.kongs),
+				"kongShow", hands.Select(h => h.kongShow), "handStart", hands.Select(h => h.melds.Count) };
 		}
 
 		// position p holds 17 tiles: a bot wins or throws what it drew, the client is asked
 		void Turn(int p)
 		{
-			RoomHand h = P[p];
+			RoomHand h = hands[p];
 			if (p != cp)
 			{
 				Step(0.8f, () => { if (Analyse(h, 0).complete.Count > 0) SelfWin(p); else Throw(p, h.drawn != 0 ? h.drawn : h.tiles.Max()); });
@@ -329,7 +328,7 @@ namespace ZalladexConnection
 			if (!Asking) return;
 			string k = wait;
 			Answered();
-			RoomHand h = P[cp];
+			RoomHand h = hands[cp];
 			if (k == "discard") Throw(cp, h.drawn != 0 ? h.drawn : h.tiles.Max());
 			else if (k == "reach") AskDiscard();
 			else Step(0.3f, () => Draw(Next(lastFrom)));
@@ -337,12 +336,12 @@ namespace ZalladexConnection
 
 		void Throw(int p, int t)
 		{
-			RoomHand h = P[p];
+			RoomHand h = hands[p];
 			h.tiles.Remove(t);
 			h.drawn = 0;
 			lastTile = t; lastFrom = p; throws++; afterKong = false;
 			Send(RoomJson.Obj("evnt", "throw", "player", p, "tile", t), true);
-			int mask = p == cp ? 0 : ClaimMask(P[cp], t, Next(p) == cp);
+			int mask = p == cp ? 0 : ClaimMask(hands[cp], t, Next(p) == cp);
 			if (mask != 0) Step(1.2f, () => Ask("meld", RoomJson.Obj("evnt", "giveMeld", "tile", t, "meld", mask), mask));
 			else Step(1.2f, () => Draw(Next(p)));
 		}
@@ -370,7 +369,7 @@ namespace ZalladexConnection
 		{
 			Answered();
 			if (m <= 0 || (m & offered) == 0) { Step(0.3f, () => Draw(Next(lastFrom))); return; }
-			RoomHand h = P[cp];
+			RoomHand h = hands[cp];
 			int t = lastTile, f = Face(t);
 			if (m == 32)
 			{
@@ -412,7 +411,7 @@ namespace ZalladexConnection
 		// the client's answer to giveReach: 0 pass, 6 self-drawn win, 7 reach, 8 kong (with face)
 		void SelfAction(int m, int face)
 		{
-			RoomHand h = P[cp];
+			RoomHand h = hands[cp];
 			if (m == 6 && (offered & 1) != 0) { Answered(); SelfWin(cp); }
 			else if (m == 7 && (offered & 2) != 0)
 			{
@@ -440,7 +439,7 @@ namespace ZalladexConnection
 
 		void Kong(int p, int face)
 		{
-			RoomHand h = P[p];
+			RoomHand h = hands[p];
 			bool added = Enumerable.Range(0, h.melds.Count / 3).Any(i => Face(h.melds[3 * i]) == face && Face(h.melds[3 * i + 1]) == face);
 			if (added) { h.kongs.Add(TakeFace(h, face, 1)[0]); h.kongShow.Add(true); }
 			else
@@ -496,7 +495,7 @@ namespace ZalladexConnection
 		// [4] seat/round wind sets, [5] dragon sets, [6] open kongs, [7] concealed kongs
 		int[] Score(int p, bool self)
 		{
-			RoomHand h = P[p];
+			RoomHand h = hands[p];
 			List<int> all = h.melds.Concat(h.kongs).Concat(h.tiles).ToList();
 			int[] n = new int[34];
 			foreach (int t in all) n[Face(t)]++;
