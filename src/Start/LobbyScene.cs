@@ -72,10 +72,10 @@ public static class LobbyScene
 		cw.okButton = Label(confirm, "OK", "OK").gameObject;
 		cw.cancelButton = Label(confirm, "Cancel", "Cancel").gameObject;
 		loading = Root("Loading");
-		Loading spinner = loading.AddComponent<Loading>();
-		Loading.instance = spinner;
-		spinner.spinner = Sprite(loading, "Spinner", "Loading");
-		spinner.spinner.gameObject.SetActive(false);
+		Loading loader = loading.AddComponent<Loading>();
+		Loading.instance = loader;
+		loader.spinner = Sprite(loading, "Spinner", "Loading");
+		loader.spinner.gameObject.SetActive(false);
 		toast = Root("Toast");
 		TextEffect te = toast.AddComponent<TextEffect>();
 		TextEffect.instance = te;
@@ -129,9 +129,9 @@ public static class LobbyScene
 		mp.faceObject = Node(panel, "Face", false);
 		mp.faceimageprofile = Sprite(mp.faceObject, "Image", "FaceImage01");
 		MjHUD.instance.fbpic = Texture(panel, "FbPic");
-		FaceButton fb = Button(panel, "FaceButton").AddComponent<FaceButton>();
-		FaceButton.instance = fb;
-		fb.facelabel = Label(fb.transform, "Label");
+		FaceButton faceButton = Button(panel, "FaceButton").AddComponent<FaceButton>();
+		FaceButton.instance = faceButton;
+		faceButton.facelabel = Label(faceButton.transform, "Label");
 		Close(panel);
 		return panel;
 	}
