@@ -6,7 +6,7 @@ using ZallaDexAds;
 using ZallaDexLogin;
 using ZalladexConnection;
 
-// Jobs 1-7: launch and lobby, daily check-in, daily missions, profile, bank, invite and share, log out,
+// Launch and lobby, daily check-in, daily missions, profile, bank, invite and share, log out,
 // played from the start with the player's commands.
 public class LobbyTests
 {
@@ -18,9 +18,9 @@ public class LobbyTests
 	// seconds of the last come-back notification ("title|message|seconds")
 	static int Notified()
 	{
-		string[] n = SA_Singleton<UM_NotificationController>.Instance.scheduled.Last().Split('|');
-		Assert.Equal("gameName|comeBack", n[0] + "|" + n[1]);
-		return int.Parse(n[2]);
+		string[] parts = SA_Singleton<UM_NotificationController>.Instance.scheduled.Last().Split('|');
+		Assert.Equal("gameName|comeBack", parts[0] + "|" + parts[1]);
+		return int.Parse(parts[2]);
 	}
 
 	const string Relogin = "tap Lobby/Buttons/Logout\ntap Confirm/OK\nwait 1";

@@ -5,7 +5,7 @@ using Xunit;
 using ZallaDexLogin;
 using ZalladexConnection;
 
-// Jobs 20-27: the room lists, a created room, an online hand, chat, cheat items, the tile swap and the way back
+// The room lists, a created room, an online hand, chat, cheat items, the tile swap and the way back
 // into a hand left by a disconnect, played from the start against the room-server stand-in.
 public class OnlineTests
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using ZallaDexLogin;
 
-// Jobs 8-12 (mall, table tab, tile-back tab, face tab, title tab) and the mall's branches.
+// The mall, the table tab, the tile-back tab, the face tab, the title tab and the mall's branches.
 // A new account after its check-in: 30,250 coins, 50 gems, 10 credit; it owns FaceImage02, PICITD02 and PICITP02.
 public class ShopTests
 {

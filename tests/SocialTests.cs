@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using ZallaDexLogin;
 
-// Jobs 13-15: the friend list and its search page, the guild list, the guild chat, played from the start.
+// The friend list and its search page, the guild list, the guild chat, played from the start.
 public class SocialTests
 {
 	const string Rows = "Friends/List/Rows/row";

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Issue "The start": the scene loads through the start code, logs in and shows the lobby; every panel opens with a tap.
+// The start: the scene loads through the start code, logs in and shows the lobby; every panel opens with a tap.
 public class StartTests
 {
 	[Fact]

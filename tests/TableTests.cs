@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using ZallaDexLogin;
 
-// Jobs 16-19 (stage select, a hand against the AI, scoring, checking the winner's hand) and the rules they rest on.
+// Stage select, a hand against the AI, scoring, checking the winner's hand, and the rules they rest on.
 // The wall is shuffled by System.Random, so a played hand may end in any way: the tests check what holds for every end.
 public class TableTests
 {
@@ -349,7 +349,7 @@ public class TableTests
 		Assert.False(Bit(Points(1, "1m 2m 3m", rest)[2], 2));
 	}
 
-	// --- god mode 2 (no entry in the first commit): the start-hand skill, then tile picking at the deal ---
+	// --- god mode 2 (no entry in the game's scripts): the start-hand skill, then tile picking at the deal ---
 
 	[Fact]
 	public void GodModeStartHandAndTilePicking()
