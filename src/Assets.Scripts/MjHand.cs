@@ -757,7 +757,7 @@ public class MjHand : MBehaviour {
 					flowers.Add (tiles[i]);
 					flowerSprites.Add (FlowerTile.SetFace (flowers[flowers.Count-1].sprite, transform, flowerPos (flowers.Count)));
 					flowerCount++;
-					tiles[i] = (MjTile)0;
+					tiles[i] = MjTile.none;
 					sprites[i].Release ();
 				}
 			}
@@ -783,7 +783,7 @@ public class MjHand : MBehaviour {
 					flowers.Add (tiles[i]);
 					flowerSprites.Add (FlowerTile.SetFace (flowers[flowers.Count-1].sprite, transform, flowerPos (flowers.Count)));
 					flowerCount++;
-					tiles[i] = (MjTile)0;
+					tiles[i] = MjTile.none;
 					sprites[i].Release ();
 				}
 			}
@@ -900,7 +900,7 @@ public class MjHand : MBehaviour {
 			if (tiles[16].isFlower) {
 				flowers.Add (tiles[16]);
 				flowerSprites.Add (FlowerTile.SetFace (flowers[flowers.Count-1].sprite, transform, flowerPos (flowers.Count)));
-				tiles[16] = (MjTile)0;
+				tiles[16] = MjTile.none;
 				sprites[16].Release ();
 			}
 		}
@@ -930,7 +930,7 @@ public class MjHand : MBehaviour {
 				yield return new WaitForSeconds (0.5f);
 				flowers.Add (tiles[16]);
 				flowerSprites.Add (FlowerTile.SetFace (flowers[flowers.Count-1].sprite, transform, flowerPos (flowers.Count)));
-				tiles[16] = (MjTile)0;
+				tiles[16] = MjTile.none;
 				sprites[16].Release ();
 				yield return new WaitForSeconds (0.5f);
 			}
@@ -1222,7 +1222,7 @@ public class MjHand : MBehaviour {
 		int idx = handStart;
 		while (tiles[idx] != tile && idx < 16) { idx++; }
 		tiles[idx] = tiles[16];
-		tiles[16] = (MjTile)0;
+		tiles[16] = MjTile.none;
 		sprites[16].Release ();
 		this.AlignTile ();
 		this.SortTile ();
@@ -1251,7 +1251,7 @@ public class MjHand : MBehaviour {
 		int idx = handStart;
 		while (tiles[idx] != tile && idx < 16) { idx++; }
 		tiles[idx] = tiles[16];
-		tiles[16] = (MjTile)0;
+		tiles[16] = MjTile.none;
 		sprites[16].Release ();
 		playDiscardTile (tile);
 		yield return new WaitForSeconds (0.5f);
@@ -1272,7 +1272,7 @@ public class MjHand : MBehaviour {
 		int idx = 0;
 		while (tiles[idx] != t && idx < 16) { idx++; }
 		MjDiscard.instance.Discard (tiles[idx]);
-		tiles[idx] = (MjTile)0;
+		tiles[idx] = MjTile.none;
 		sprites[idx].Release ();
 		playDiscardTile (t);
 		yield return new WaitForSeconds (0.5f);
@@ -1301,7 +1301,7 @@ public class MjHand : MBehaviour {
 				MjGameControl.ReserveTile (reachFace);
 			}
 		}
-		tiles[idx] = (MjTile)0;
+		tiles[idx] = MjTile.none;
 		sprites[idx].Release ();
 		yield return new WaitForSeconds (0.5f);
 		this.AlignTile ();
@@ -1417,7 +1417,7 @@ public class MjHand : MBehaviour {
 
         if (havenT)
         {
-            tiles[16] = (MjTile)0;
+            tiles[16] = MjTile.none;
         }
         return valiWin;
     }
@@ -1869,7 +1869,7 @@ public class MjHand : MBehaviour {
 				kongs.Add (tiles[idx]);
 				kongShow.Add (true);
 				kongSprites.Add (KongTile.SetFace (tiles[idx].sprite, transform, kongPos (i / 3)));
-				tiles[idx] = (MjTile)0;
+				tiles[idx] = MjTile.none;
 				sprites[idx].Release ();
 				AlignTile ();
 				SortTile ();
@@ -1935,7 +1935,7 @@ public class MjHand : MBehaviour {
 		} else {
 			kongSprites.Add (KongHideTile.SetFace (tiles[pickIdx].sprite, transform, kongPos (handStart/3)));
 		}
-		tiles[pickIdx] = (MjTile)0;
+		tiles[pickIdx] = MjTile.none;
 		sprites[pickIdx].Release ();
 		handStart += 3;
 		AlignTile ();
@@ -1952,7 +1952,7 @@ public class MjHand : MBehaviour {
 				kongs.Add (tiles[idx]);
 				kongShow.Add (true);
 				kongSprites.Add (KongTile.SetFace (tiles[idx].sprite, transform, kongPos (i / 3)));
-				tiles[idx] = (MjTile)0;
+				tiles[idx] = MjTile.none;
 				sprites[idx].Release ();
 				int robber = MjGameControl.instance.RobKongCheck (tile.face);
 				if (robber > 0) {
@@ -2044,7 +2044,7 @@ public class MjHand : MBehaviour {
 		} else {
 			kongSprites.Add (KongHideTile.SetFace (tile.sprite, transform, kongPos (handStart/3)));
 		}
-		tiles[pickIdx] = (MjTile)0;
+		tiles[pickIdx] = MjTile.none;
 		sprites[pickIdx].Release ();
 		handStart += 3;
 		AlignTile ();

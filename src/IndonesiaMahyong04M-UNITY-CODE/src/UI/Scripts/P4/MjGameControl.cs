@@ -1988,7 +1988,7 @@ public class MjGameControl : MBehaviour
         }
         
         int[] meldable = new int[4];
-        MjTile lastDiscard = (MjTile)0;
+        MjTile lastDiscard = MjTile.none;
         while (true)
         {
             if ((int)MjDiscard.LastTile > 0)
@@ -2402,7 +2402,7 @@ public class MjGameControl : MBehaviour
 
 			ZalladexConnection.TcpFormPlain form = new ZalladexConnection.TcpFormPlain();
 			form.AddField("evnt", "meld");
-			form.AddField("meld", 1 << ((option - 1) & 31));
+			form.AddField("meld", 1 << (option - 1));
 			ZalladexConnection.MultiplayerNetwork.instance.Query(form);
 		}
 	}
@@ -2477,7 +2477,7 @@ public class MjGameControl : MBehaviour
 
 			ZalladexConnection.TcpFormPlain form = new ZalladexConnection.TcpFormPlain();
 			form.AddField("evnt", "reach");
-			Debug.Log(option.ToString() + ":" + (1 << ((option - 1) & 31)).ToString());
+			Debug.Log(option.ToString() + ":" + (1 << (option - 1)).ToString());
 			form.AddField("meld", 8);
 			form.AddField("face", gongFace[option].face);
 			ZalladexConnection.MultiplayerNetwork.instance.Query(form);
@@ -2848,7 +2848,7 @@ public class MjGameControl : MBehaviour
 	{
 		if (drawPool.Count < 1)
 		{
-			return (MjTile)0;
+			return MjTile.none;
 		}
 		if (drawPool.Count < 3)
 		{
@@ -2915,7 +2915,7 @@ public class MjGameControl : MBehaviour
 			if (reserved == 0)
 				return TopTile;
 			if (drawPool.Count < 1)
-				return (MjTile)0;
+				return MjTile.none;
 			MjTile t = (MjTile)reserved;
 			drawPool.Remove(reserved);
 			reserved = 0;
@@ -2932,7 +2932,7 @@ public class MjGameControl : MBehaviour
 		{
 			if (drawPool.Count < 1)
 			{
-				return (MjTile)0;
+				return MjTile.none;
 			}
 			MjTile lastTile;
 			if (drawPool.Count > 1 && drawPool[0] == reserved)
@@ -2957,7 +2957,7 @@ public class MjGameControl : MBehaviour
 		{
 			if (drawPool.Count < 1)
 			{
-				return (MjTile)0;
+				return MjTile.none;
 			}
 			MjTile lastTile;
 			if (drawPool.Count > 1 && drawPool[drawPool.Count - 1] == reserved)
@@ -2980,7 +2980,7 @@ public class MjGameControl : MBehaviour
 	{
 		if (drawPool.Count < 1)
 		{
-			return (MjTile)0;
+			return MjTile.none;
 		}
 		
 		int drawIndex = 0;
@@ -3005,7 +3005,7 @@ public class MjGameControl : MBehaviour
 		found = false;
 		if (drawPool.Count < 1)
 		{
-			return (MjTile)0;
+			return MjTile.none;
 		}
 		
 		int drawIndex = 0;
